@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+//-----------------------------------------------------------------------
+// システム情報.
+
+public class dbgSystemInfo : MonoBehaviour {
+}
