@@ -84,7 +84,7 @@ namespace Garrimex{
             // Length is cast to int, so files must be smaller than 2 GiB.
             int size = (int)fsr.Length;
             byte[] data = new byte[size];
-            BinaryReader br = new BinaryReader(fsr);
+            System.IO.BinaryReader br = new System.IO.BinaryReader(fsr);
             try {
                 br.Read( data, 0, size );
             } finally {
