@@ -14,7 +14,7 @@ public static class Host
 	public static int Main(string[] args)
 	{
 		string scene = "Install";
-		int frameLimit = 3600;
+		int frameLimit = 36000;
 		for (int i = 0; i + 1 < args.Length; i++)
 		{
 			if (args[i] == "--scene") scene = args[++i];

@@ -2,6 +2,7 @@
 // objects and the scripts that sit on them, plus a serialized value where a script can't run
 // without one; everything below a root is a blank placeholder made on first lookup.
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
 public static class Scenes
@@ -10,10 +11,22 @@ public static class Scenes
 	{
 		SceneManager.Register("Install", () =>
 		{
-			var root = new GameObject("Install");
-			// the download screen's turning "loading" mark
+			var root = new GameObject("Install", typeof(Install));
+			// Install finds its parts among the objects that exist (GetComponentsInChildren)
+			foreach (string path in new[] { "main/txtProgress", "main/txtFileNumber", "main/ProgressBarMovable", "error" })
+				root.transform.Find(path);
+			root.transform.Find("main").gameObject.SetActive(false);
+			root.transform.Find("error").gameObject.SetActive(false);
 			root.transform.Find("main/imgLoading").gameObject.AddComponent<RotObject>().Speed = -180f;
 			new GameObject("Main Camera", typeof(Camera), typeof(ScreenAdjust));
 		});
+		SceneManager.Register("startup", () => new GameObject("startup", typeof(startup)));
+		SceneManager.Register("GameCommon", () =>
+		{
+			var root = new GameObject("GameCommon", typeof(sysInput), typeof(sysFs), typeof(GameFs), typeof(EventSystem));
+			root.AddComponent<GameCommon>().BindSoundFiles = new[] { "00", "bgm" };
+		});
+		SceneManager.Register("AdvEngine", () => new GameObject("AdvEngine", typeof(AdvEngineMain)));
+		SceneManager.Register("title", () => new GameObject("title"));
 	}
 }

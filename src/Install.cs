@@ -5,7 +5,7 @@ using System.IO;
 
 public class Install : MonoBehaviour
 {
-    private const string URL_BASE = "https://downloads.content-server.example/app_data/170818/";
+    private static readonly string URL_BASE = System.Environment.GetEnvironmentVariable("GAME_CONTENT_URL") ?? "https://downloads.content-server.example/app_data/170818/";
 
     enum State
     {

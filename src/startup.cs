@@ -73,7 +73,7 @@ public class startup : MonoBehaviour
                 }
                 
                 // データを初期化し再保存する.
-                if (yn.GetResult() == uiYesNo.Result.Yes)
+                if (yn.GetResult() == YesNoResult.YES)
                 {
                     StartCoroutine(SystemDataSave());
                     yield break;
@@ -103,7 +103,7 @@ public class startup : MonoBehaviour
                     }
 
                     // データを初期化し再保存する.
-                    if (yn.GetResult() == uiYesNo.Result.Yes)
+                    if (yn.GetResult() == YesNoResult.YES)
                     {
                         StartCoroutine(SystemDataSave());
                         yield break;
@@ -128,7 +128,7 @@ public class startup : MonoBehaviour
             }
             
             // 作成して起動.
-            if (yn.GetResult() == uiYesNo.Result.Yes)
+            if (yn.GetResult() == YesNoResult.YES)
             {
                 StartCoroutine(SystemDataSave());
                 yield break;

@@ -37,7 +37,8 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			SceneManagement.SceneManager.ProcessPending();
-			var behaviours = AllGameObjects().SelectMany(g => g.components).OfType<MonoBehaviour>().ToList();
+			var behaviours = AllGameObjects().SelectMany(g => g.components).OfType<MonoBehaviour>()
+				.OrderBy(b => b.GetType().GetCustomAttribute<DefaultExecutionOrder>()?.order ?? 0).ToList();
 			foreach (MonoBehaviour b in behaviours)
 			{
 				if (b.started || !b.isActiveAndEnabled) continue;
@@ -98,13 +99,47 @@ namespace UnityEngine
 
 		internal static void ComponentAdded(Component c)
 		{
+			if (c is MonoBehaviour b) FillReferences(b);
 			if (batchDepth > 0) pendingAwake.Add(c);
 			else Awaken(c);
 		}
 
+		static int fillDepth;
+		/// <summary>
+		/// A script on a scene/prefab placeholder finds its serialized references to engine
+		/// components and objects as blank placeholder children named after the fields.
+		/// </summary>
+		static void FillReferences(MonoBehaviour b)
+		{
+			if (!b.go.placeholder || fillDepth > 3) return;
+			fillDepth++;
+			try
+			{
+				for (Type t = b.GetType(); t != null && t.Assembly != typeof(Engine).Assembly; t = t.BaseType)
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					{
+						bool serialized = (f.IsPublic && !f.IsNotSerialized) || f.IsDefined(typeof(SerializeField));
+						Type ft = f.FieldType;
+						if (!serialized || f.GetValue(b) != null || ft.IsAbstract) continue;
+						if (ft == typeof(GameObject)) f.SetValue(b, b.transform.Find(f.Name).gameObject);
+						else if (typeof(Component).IsAssignableFrom(ft) && ft.Assembly == typeof(Engine).Assembly)
+							f.SetValue(b, b.transform.Find(f.Name).gameObject.GetComponent(ft));
+					}
+			}
+			finally { fillDepth--; }
+		}
+
+		/// <summary>Host hook: the scripts a prefab's blank placeholder carries, by asset path without extension.</summary>
+		static readonly Dictionary<string, Action<GameObject>> prefabs = new Dictionary<string, Action<GameObject>>(StringComparer.OrdinalIgnoreCase);
+		public static void RegisterPrefab(string path, Action<GameObject> build) { prefabs[path] = build; }
+		internal static void BuildPrefab(string path, GameObject go)
+		{
+			if (prefabs.TryGetValue(path, out Action<GameObject> build)) build(go);
+		}
+
 		static void Awaken(Component c)
 		{
-			if (c.destroyed || c.go == null || !c.go.activeInHierarchy) return;
+			if (c.destroyed || c.go == null || !c.go.activeInHierarchy || c.transform.root.gameObject.asset) return;
 			if (c is MonoBehaviour b)
 			{
 				if (!b.awoken) { b.awoken = true; Call(b, "Awake"); }

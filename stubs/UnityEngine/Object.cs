@@ -54,6 +54,10 @@ namespace UnityEngine
 		public static Object Instantiate(Object original) { return Engine.Instantiate(original, null); }
 
 		public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
+		public static Object FindObjectOfType(Type type)
+		{
+			return Engine.AllGameObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).FirstOrDefault(type.IsInstanceOfType);
+		}
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
 			return Engine.AllGameObjects().Where(g => g.activeInHierarchy)
@@ -70,6 +74,7 @@ namespace UnityEngine
 		internal bool activeSelf_ = true;
 		internal bool placeholder;
 		internal bool dontDestroy;
+		internal bool asset;
 		Transform transform_;
 
 		public GameObject() : this("New Game Object") { }
@@ -81,6 +86,17 @@ namespace UnityEngine
 			Attach(transform_);
 			Engine.roots.Add(this);
 			foreach (Type t in components) AddComponent(t);
+		}
+
+		/// <summary>A prefab asset: a blank placeholder outside the scene, whose scripts never run.</summary>
+		internal static GameObject CreateAsset(string name)
+		{
+			bool building = Engine.buildingScene;
+			Engine.buildingScene = true;
+			var go = new GameObject(name) { asset = true };
+			Engine.buildingScene = building;
+			Engine.roots.Remove(go);
+			return go;
 		}
 
 		public Transform transform { get { return transform_; } }
@@ -206,4 +222,7 @@ namespace UnityEngine
 	public sealed class RequireComponent : Attribute { public readonly Type type; public RequireComponent(Type t) { type = t; } }
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class SerializeField : Attribute { }
+	/// <summary>Script execution order: lower runs first within each step of the frame.</summary>
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class DefaultExecutionOrder : Attribute { public readonly int order; public DefaultExecutionOrder(int order) { this.order = order; } }
 }

@@ -22,6 +22,33 @@ namespace UnityEngine
 		public virtual int height { get; set; }
 	}
 
+	public class Texture2D : Texture
+	{
+		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+	}
+
+	public class Sprite : Object
+	{
+		public Texture2D texture { get; internal set; }
+		public Rect rect { get; internal set; }
+	}
+
+	public class Font : Object { }
+
+	public class Canvas : Behaviour { }
+
+	public class SpriteRenderer : Renderer
+	{
+		public Sprite sprite { get; set; }
+		public Color color { get; set; } = Color.white;
+	}
+
+	public class Renderer : Component
+	{
+		public bool enabled { get; set; } = true;
+		public Material material { get; set; }
+	}
+
 	public class Material : Object
 	{
 		public Color color { get; set; } = Color.white;
@@ -32,6 +59,14 @@ namespace UnityEngine
 namespace UnityEngine.EventSystems
 {
 	public class UIBehaviour : MonoBehaviour { }
+
+	public class EventSystem : UIBehaviour
+	{
+		public static EventSystem current { get; private set; }
+		public GameObject currentSelectedGameObject { get; private set; }
+		public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
+		void OnEnable() { current = this; }
+	}
 }
 
 namespace UnityEngine.UI
@@ -51,6 +86,14 @@ namespace UnityEngine.UI
 	public class Text : MaskableGraphic
 	{
 		public virtual string text { get; set; } = "";
+		public Font font { get; set; }
+		public int fontSize { get; set; } = 14;
+	}
+
+	public class Image : MaskableGraphic
+	{
+		public Sprite sprite { get; set; }
+		public void SetNativeSize() { if (sprite != null) rectTransform.sizeDelta = sprite.rect.size; }
 	}
 
 	public class RawImage : MaskableGraphic

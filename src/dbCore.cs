@@ -1,0 +1,69 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// システム・メニュー文字列のデータベース.
+/// Initialize() でデータを読み込み、読み込み完了で isInitialized() が true になる.
+/// </summary>
+public class dbCore
+{
+	private static Dictionary<int, string> strSystem;
+	private static Dictionary<int, string> strMenu;
+	private static int loadCount = -1;
+
+	public static void Initialize()
+	{
+		loadCount = 3;
+		string dir = GameCore.getGameBase() + "/system/string/";
+		GameFs.LoadFile( ( bytes, objects ) => { strSystem = dbTable.ParseStrings( bytes ); loadCount--; }, dir + "system" );
+		GameFs.LoadFile( ( bytes, objects ) => { strMenu = dbTable.ParseStrings( bytes ); loadCount--; }, dir + "menu" );
+		GameFs.LoadFile( ( bytes, objects ) => { dbScripterText.SetData( dbTable.ParseStrings( bytes ) ); loadCount--; }, dir + "scripter" );
+	}
+
+	public static bool isInitialized()
+	{
+		return loadCount == 0;
+	}
+
+	static string Get( Dictionary<int, string> table, int id )
+	{
+		string str;
+		return ( table != null && table.TryGetValue( id, out str ) ) ? str : string.Empty;
+	}
+
+	public static string GetStrSystem( int id )
+	{
+		return Get( strSystem, id );
+	}
+
+	public static string GetStrMenu( int id )
+	{
+		return Get( strMenu, id );
+	}
+}
+
+/// <summary>
+/// システム文字列の名前付きID.
+/// </summary>
+public class DB_SYSTEM
+{
+	public const int SKIPCONFIRMATION = 81;	// ムービースキップ確認
+}
+
+/// <summary>
+/// スクリプター用テキスト(dbCore が読み込む).
+/// </summary>
+public class dbScripterText
+{
+	private static Dictionary<int, string> text = new Dictionary<int, string>();
+
+	public static void SetData( Dictionary<int, string> data )
+	{
+		text = data;
+	}
+
+	public static string GetText( int id )
+	{
+		string str;
+		return text.TryGetValue( id, out str ) ? str : string.Empty;
+	}
+}

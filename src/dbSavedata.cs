@@ -1,0 +1,249 @@
+using UnityEngine;
+using System;
+using System.IO;
+using System.Collections.Generic;
+
+/// <summary>
+/// セーブデータ(ゲームの状態と設定).
+/// システムデータ(設定・キー設定・クリア状況)と、スロットに保存するローカルデータを持つ.
+/// </summary>
+public class dbSavedata
+{
+	public enum AdvRoute
+	{
+		Horror,
+		Hime,
+		Sf,
+		Siori,
+		True,
+	}
+
+	/// <summary>
+	/// システムデータ(全スロット共通).
+	/// </summary>
+	[Serializable]
+	public class SystemData
+	{
+		public float bgmVolume = 0.8f;
+		public float seVolume = 0.8f;
+		public float voiceVolume = 1.0f;
+		public bool heroineVoiceAya = true;
+		public bool gameClear;
+		public bool galleryOpen;
+		public int listSaveFocusPos;
+		public sysInputSaveKey keyConfig;
+	}
+
+	/// <summary>
+	/// ローカルデータ(スロットごと).
+	/// </summary>
+	[Serializable]
+	public class LocalData
+	{
+		public int storyProgress;
+		public AdvRoute route;
+		public double playTime;
+		public Dictionary<int, int> flags = new Dictionary<int, int>();
+	}
+
+	/// <summary>
+	/// スロットのヘッダー(本体を読まずに一覧表示に使う).
+	/// </summary>
+	public class LocalHeader
+	{
+		int chapter;
+		string titleName = string.Empty;
+		string subTitleName = string.Empty;
+		DateTime saveDate;
+
+		public void CreateFromBinary( byte[] bytes )
+		{
+			using( BinaryReader reader = new BinaryReader( new MemoryStream( bytes ) ) )
+			{
+				chapter = reader.ReadInt32();
+				titleName = reader.ReadString();
+				subTitleName = reader.ReadString();
+				saveDate = new DateTime( reader.ReadInt64() );
+			}
+		}
+
+		public byte[] ToBinary()
+		{
+			using( MemoryStream ms = new MemoryStream() )
+			using( BinaryWriter writer = new BinaryWriter( ms ) )
+			{
+				writer.Write( chapter );
+				writer.Write( titleName );
+				writer.Write( subTitleName );
+				writer.Write( saveDate.Ticks );
+				writer.Flush();
+				return ms.ToArray();
+			}
+		}
+
+		public static LocalHeader CreateNow()
+		{
+			return new LocalHeader() {
+				chapter = GetStoryProgressChapter(),
+				titleName = GetChapterName(),
+				subTitleName = string.Format( dbCore.GetStrSystem( 29 ), GetPlayTimeHour().ToString(), GetPlayTimeMinute().ToString( "D2" ), GetPlayTimeSecond().ToString( "D2" ) ),
+				saveDate = DateTime.Now,
+			};
+		}
+
+		public int getChapter()			{ return chapter; }
+		public string getTitleName()	{ return titleName; }
+		public string getSubTitleName()	{ return subTitleName; }
+		public int getSaveYear()		{ return saveDate.Year; }
+		public int getSaveMonth()		{ return saveDate.Month; }
+		public int getSaveDay()			{ return saveDate.Day; }
+		public int getSaveHour()		{ return saveDate.Hour; }
+		public int getSaveMinute()		{ return saveDate.Minute; }
+		public int getSaveSeconds()		{ return saveDate.Second; }
+	}
+
+	private static SystemData sys = new SystemData();
+	private static LocalData local = new LocalData();
+	private static float playTimeMark;
+
+	//-------------------------------------------------------------------------
+	// 初期化
+	//-------------------------------------------------------------------------
+	public static void SetDefaultSettings()
+	{
+		sys = new SystemData();
+		GameKey.setDefaultKeyboard();
+		GameKey.setDefaultPad();
+		ApplyConfig();
+	}
+
+	public static void SetGameStartParameter()
+	{
+		local = new LocalData();
+		ResetPlayTime();
+	}
+
+	//-------------------------------------------------------------------------
+	// 設定
+	//-------------------------------------------------------------------------
+	public static void ApplyConfig()
+	{
+		sysSound.SetVolume( sys.bgmVolume, sys.seVolume, sys.voiceVolume );
+	}
+
+	public static void ApplyKeyConfig()
+	{
+		if( sys.keyConfig == null )
+		{
+			GameKey.setDefaultKeyboard();
+			GameKey.setDefaultPad();
+		}
+		else
+		{
+			sysInput.ImportKeyConfig( sys.keyConfig );
+		}
+	}
+
+	public static bool isHeroineVoiceTypeAya()	{ return sys.heroineVoiceAya; }
+	public static bool isGameClear()			{ return sys.gameClear; }
+	public static bool isGalleryOpen()			{ return sys.galleryOpen; }
+
+	public static void SetListSaveFocusPos( int pos )	{ sys.listSaveFocusPos = pos; }
+	public static int GetListSaveFocusPos()				{ return sys.listSaveFocusPos; }
+
+	//-------------------------------------------------------------------------
+	// ゲーム進行
+	//-------------------------------------------------------------------------
+	public static int GetStoryProgress()			{ return local.storyProgress; }
+	public static void SetStoryProgress( int no )	{ local.storyProgress = no; }
+	/// <summary>
+	/// 章 = 進行度の100の位.
+	/// </summary>
+	public static int GetStoryProgressChapter()		{ return local.storyProgress / 100; }
+	public static string GetChapterName()			{ return dbCore.GetStrMenu( 100 + GetStoryProgressChapter() ); }
+	public static AdvRoute GetRoute()				{ return local.route; }
+
+	public static int GetFlag( int id )
+	{
+		int value;
+		return local.flags.TryGetValue( id, out value ) ? value : 0;
+	}
+	public static void SetFlag( int id, int value )
+	{
+		local.flags[id] = value;
+	}
+
+	//-------------------------------------------------------------------------
+	// プレイ時間
+	//-------------------------------------------------------------------------
+	public static void ResetPlayTime()
+	{
+		playTimeMark = Time.realtimeSinceStartup;
+	}
+
+	public static void RecalcTotalPlayTime()
+	{
+		float now = Time.realtimeSinceStartup;
+		local.playTime += now - playTimeMark;
+		playTimeMark = now;
+	}
+
+	public static int GetPlayTimeHour()		{ return (int)( local.playTime / 3600 ); }
+	public static int GetPlayTimeMinute()	{ return (int)( local.playTime / 60 ) % 60; }
+	public static int GetPlayTimeSecond()	{ return (int)local.playTime % 60; }
+
+	//-------------------------------------------------------------------------
+	// セーブデータ変換
+	//-------------------------------------------------------------------------
+	public static byte[] GetSystemSaveDataBinary( bool crypto )
+	{
+		sys.keyConfig = sysInput.ExportKeyConfig();
+		return new BraraVo.Data.Binary().ObjectToBinary( sys, crypto );
+	}
+
+	public static bool SetSystemSaveDataBinary( byte[] bytes, bool crypto )
+	{
+		try
+		{
+			SystemData data = new BraraVo.Data.Binary().BinaryToObject<SystemData>( bytes, crypto );
+			if( data == null ) return false;
+			sys = data;
+			return true;
+		}
+		catch( Exception ex )
+		{
+			Debug.LogError( "system data: " + ex.Message );
+			return false;
+		}
+	}
+
+	/// <summary>
+	/// 本体 + ヘッダー + ヘッダーサイズ(int). ヘッダーは末尾から読める(BraraVo.Data.Crypto.LoadHeaderBinary).
+	/// </summary>
+	public static byte[] GetLocalSaveDataBinary( bool crypto )
+	{
+		byte[] body = new BraraVo.Data.Binary().ObjectToBinary( local, crypto );
+		byte[] header = LocalHeader.CreateNow().ToBinary();
+		byte[] bytes = new byte[ body.Length + header.Length + sizeof(int) ];
+		body.CopyTo( bytes, 0 );
+		header.CopyTo( bytes, body.Length );
+		BitConverter.GetBytes( header.Length ).CopyTo( bytes, body.Length + header.Length );
+		return bytes;
+	}
+
+	public static bool SetLocalSaveDataBinary( byte[] bytes, bool crypto )
+	{
+		try
+		{
+			LocalData data = new BraraVo.Data.Binary().BinaryToObject<LocalData>( bytes, crypto );
+			if( data == null ) return false;
+			local = data;
+			return true;
+		}
+		catch( Exception ex )
+		{
+			Debug.LogError( "local data: " + ex.Message );
+			return false;
+		}
+	}
+}
