@@ -14,7 +14,7 @@ public static class Host
 	public static int Main(string[] args)
 	{
 		string scene = "Install";
-		int frameLimit = 36000;
+		int frameLimit = 3600;
 		for (int i = 0; i + 1 < args.Length; i++)
 		{
 			if (args[i] == "--scene") scene = args[++i];
@@ -50,11 +50,19 @@ public static class Host
 				Console.WriteLine("? " + ex.Message);
 			}
 		}
-		for (int n = 0; n < frameLimit && !Engine.QuitRequested; n++) Engine.Frame();
+		Run(frameLimit);
 		return 0;
 	}
 
-	static void Run(int frames) { for (int i = 0; i < frames && !Engine.QuitRequested; i++) Engine.Frame(); }
+	/// <summary>Runs frames, each giving a millisecond to the reads and downloads on other threads.</summary>
+	static void Run(int frames)
+	{
+		for (int i = 0; i < frames && !Engine.QuitRequested; i++)
+		{
+			Engine.Frame();
+			System.Threading.Thread.Sleep(1);
+		}
+	}
 
 	static void Hold(string key, int frames)
 	{

@@ -16,6 +16,7 @@ public static class Scenes
 			foreach (string path in new[] { "main/txtProgress", "main/txtFileNumber", "main/ProgressBarMovable", "error" })
 				root.transform.Find(path);
 			root.transform.Find("main").gameObject.SetActive(false);
+			root.transform.Find("error").gameObject.AddComponent<UnityEngine.UI.Image>();
 			root.transform.Find("error").gameObject.SetActive(false);
 			root.transform.Find("main/imgLoading").gameObject.AddComponent<RotObject>().Speed = -180f;
 			new GameObject("Main Camera", typeof(Camera), typeof(ScreenAdjust));
@@ -24,7 +25,7 @@ public static class Scenes
 		SceneManager.Register("GameCommon", () =>
 		{
 			var root = new GameObject("GameCommon", typeof(sysInput), typeof(sysFs), typeof(GameFs), typeof(EventSystem));
-			root.AddComponent<GameCommon>().BindSoundFiles = new[] { "00", "bgm" };
+			root.AddComponent<GameCommon>().BindSoundFiles = new[] { "00", "bgm", "hida", "mina", "mob1" };
 		});
 		SceneManager.Register("AdvEngine", () => new GameObject("AdvEngine", typeof(AdvEngineMain)));
 		SceneManager.Register("title", () => new GameObject("title"));

@@ -12,5 +12,8 @@ public class ListSound
 	public static Group[] List = new Group[]{
 		new ListSound.Group( "00.bin", new string[]{ "00.bin.000" } ),
 		new ListSound.Group( "bgm.bin", new string[]{ "bgm.bin.000", "bgm.bin.001" } ),
+		new ListSound.Group( "hida.bin", new string[]{ "hida.bin.000" } ),
+		new ListSound.Group( "mina.bin", new string[]{ "mina.bin.000" } ),
+		new ListSound.Group( "mob1.bin", new string[]{ "mob1.bin.000" } ),
 	};
 }

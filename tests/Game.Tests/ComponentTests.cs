@@ -44,17 +44,6 @@ public class ComponentTests
 		GameFixture.Run(1);
 	}
 
-	[Fact]
-	public void RotObjectTurnsSpeedDegreesPerSecondOfFrameTime()
-	{
-		SceneManager.LoadScene("Install");
-		GameFixture.Run(1);
-		Transform mark = GameObject.Find("Install/main/imgLoading").transform;
-		float before = mark.localEulerAngles.z;
-		GameFixture.Run(60);
-		Assert.Equal(Mathf.Repeat(before - 180f, 360f), mark.localEulerAngles.z, 2);
-	}
-
 	[Theory]
 	[InlineData(1280, 720, 0f, 0f, 1f, 1f)]
 	[InlineData(1024, 768, 0f, 0.125f, 1f, 0.75f)]

@@ -33,9 +33,9 @@ public class DataTests
 	public void BinarySaveObjectRoundTripsUnderPersistentDataPath(bool crypto)
 	{
 		var bin = new Binary(crypto);
-		bin.SaveObject("save/slot" + crypto, Sample());
-		Assert.True(File.Exists(Path.Combine(fx.DataPath, "save", "slot" + crypto + ".dat")));
-		AssertSample(bin.LoadObject<SaveSample>("save/slot" + crypto));
+		bin.SaveObject("test/object" + crypto, Sample());
+		Assert.True(File.Exists(Path.Combine(fx.DataPath, "test", "object" + crypto + ".dat")));
+		AssertSample(bin.LoadObject<SaveSample>("test/object" + crypto));
 	}
 
 	[Theory]
@@ -62,10 +62,10 @@ public class DataTests
 	public void XmlSaveObjectRoundTripsEncrypted()
 	{
 		var xml = new XML(true);
-		xml.SaveObject("config", Sample());
-		Assert.True(xml.isExist("config"));
-		Assert.DoesNotContain("第三章", File.ReadAllText(Path.Combine(fx.DataPath, "config.txt")));
-		AssertSample(xml.LoadObject<SaveSample>("config"));
+		xml.SaveObject("test/config", Sample());
+		Assert.True(xml.isExist("test/config"));
+		Assert.DoesNotContain("第三章", File.ReadAllText(Path.Combine(fx.DataPath, "test", "config.txt")));
+		AssertSample(xml.LoadObject<SaveSample>("test/config"));
 	}
 
 	[Fact]
@@ -78,20 +78,20 @@ public class DataTests
 		data.CopyTo(file, 0);
 		header.CopyTo(file, data.Length);
 		BitConverter.GetBytes(header.Length).CopyTo(file, data.Length + header.Length);
-		bin.SaveBinary("slots/01", file);
-		Assert.True(bin.isExist("slots/01"));
-		Assert.Equal(file, bin.LoadBinary("slots/01"));
-		Assert.Equal(new byte[] { 1, 2 }, bin.LoadBinary("slots/01", 2));
-		Assert.Equal(header, bin.LoadHeaderBinary("slots/01"));
-		bin.DeleteBinary("slots/01");
-		Assert.False(bin.isExist("slots/01"));
-		Assert.Throws<FileNotFoundException>(() => bin.LoadBinary("slots/01"));
+		bin.SaveBinary("test/slot", file);
+		Assert.True(bin.isExist("test/slot"));
+		Assert.Equal(file, bin.LoadBinary("test/slot"));
+		Assert.Equal(new byte[] { 1, 2 }, bin.LoadBinary("test/slot", 2));
+		Assert.Equal(header, bin.LoadHeaderBinary("test/slot"));
+		bin.DeleteBinary("test/slot");
+		Assert.False(bin.isExist("test/slot"));
+		Assert.Throws<FileNotFoundException>(() => bin.LoadBinary("test/slot"));
 	}
 
 	[Fact]
 	public void FileReadWriteExistDeleteAndSize()
 	{
-		string dir = Garrimex.File.DataPath + "g/a/b";
+		string dir = Garrimex.File.DataPath + "test/a/b";
 		Garrimex.File.CreateDirectory(dir);
 		Assert.True(Directory.Exists(dir));
 		string f = dir + "/x.bin";
