@@ -1,6 +1,7 @@
 // The scene table: Unity's scenes are not written (DESIGN). Each entry builds only a scene's root
 // objects and the scripts that sit on them, plus a serialized value where a script can't run
-// without one; everything below a root is a blank placeholder made on first lookup.
+// without one; everything below a root is a blank placeholder made on first lookup. The prefab
+// table does the same for a prefab whose code can't find a script on its own: the rows of a list.
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -29,5 +30,7 @@ public static class Scenes
 		});
 		SceneManager.Register("AdvEngine", () => new GameObject("AdvEngine", typeof(AdvEngineMain)));
 		SceneManager.Register("title", () => new GameObject("title"));
+
+		Engine.RegisterPrefab("prefabs/saveload/uiSaveLoadList", root => root.transform.Find("Canvas/List/item").gameObject.AddComponent<uiSaveLoadDefUI_Item>());
 	}
 }

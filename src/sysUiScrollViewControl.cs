@@ -42,7 +42,9 @@ public class sysUiScrollViewControl : MonoBehaviour
 			for( int i = 0; proto != null && i < viewItemCount; ++i )
 			{
 				GameObject row = i == 0 ? proto.gameObject : Instantiate( proto.gameObject, proto.transform.parent );
+				row.name = "item" + i;
 				row.transform.localPosition = new Vector3( 0f, -i * itemHeight, 0f );
+				if( row.GetComponent<CanvasGroup>() == null ) row.AddComponent<CanvasGroup>();
 				items.Add( new sysUiScrollViewItem() {
 					rt = (RectTransform)row.transform,
 					itemInterface = row.GetComponent<sysUiScrollViewItemInterface>(),
@@ -76,7 +78,7 @@ public class sysUiScrollViewControl : MonoBehaviour
 	public void SetEnableCursorSE( bool flag )			{ cursorSE = flag; }
 
 	/// <summary>
-	/// 表示中の行を更新する. 選択中の行は名前の先頭に "*" が付く.
+	/// 表示中の行を更新する. 選択中でない行は薄く表示する.
 	/// </summary>
 	void Refresh()
 	{
@@ -87,7 +89,7 @@ public class sysUiScrollViewControl : MonoBehaviour
 			bool show = item.realIndex < itemMax;
 			item.obj.SetActive( show );
 			if( show && item.itemInterface != null ) item.itemInterface.UpdateItem( item.realIndex );
-			item.obj.name = ( item.realIndex == cursorPos ? "*" : "" ) + "item" + item.index;
+			item.obj.GetComponent<CanvasGroup>().alpha = item.realIndex == cursorPos ? 1f : 0.5f;
 		}
 	}
 

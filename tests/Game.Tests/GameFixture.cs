@@ -218,14 +218,16 @@ public class HostProcess : IDisposable
 	/// </summary>
 	public void WaitFor(string text, string step = null, int seconds = 60)
 	{
+		// with a step, only what is printed from now on counts
+		int from = step == null ? 0 : Output.Length;
 		var watch = Stopwatch.StartNew();
-		while (!Output.Contains(text))
+		while (!Output.Substring(from).Contains(text))
 		{
 			if (step != null) Send(step.Split('\n'));
 			if (watch.Elapsed.TotalSeconds > seconds || process.HasExited)
 			{
 				Thread.Sleep(200);
-				Assert.True(Output.Contains(text), "host never printed: " + text + "\n" + Output);
+				Assert.True(Output.Substring(from).Contains(text), "host never printed: " + text + "\n" + Output);
 			}
 			Thread.Sleep(20);
 		}
