@@ -23,7 +23,9 @@ public static class Host
 		Console.OutputEncoding = Encoding.UTF8;
 		Engine.OnLog += line => Console.WriteLine("[engine] " + line);
 		Scenes.Register();
-		SceneManager.LoadScene(scene);
+		// "--scene a,b" loads a, then b over it
+		foreach (string name in scene.Split(','))
+			SceneManager.LoadScene(name, name == scene.Split(',')[0] ? LoadSceneMode.Single : LoadSceneMode.Additive);
 		Engine.Frame();
 		string line;
 		while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
@@ -101,6 +103,7 @@ public static class Host
 			if (z != 0f) parts.Add("rot=" + z.ToString("0.#"));
 			if (parts.Count > 0) sb.AppendLine(Path(go.transform) + ": " + string.Join(" ", parts));
 		}
+		foreach (string label in GUI.Labels) sb.AppendLine("GUI: " + label);
 		return sb.ToString();
 	}
 

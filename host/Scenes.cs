@@ -28,9 +28,35 @@ public static class Scenes
 			var root = new GameObject("GameCommon", typeof(sysInput), typeof(sysFs), typeof(GameFs), typeof(EventSystem));
 			root.AddComponent<GameCommon>().BindSoundFiles = new[] { "00", "bgm", "hida", "mina", "mob1" };
 		});
-		SceneManager.Register("AdvEngine", () => new GameObject("AdvEngine", typeof(AdvEngineMain)));
+		SceneManager.Register("AdvEngine", () =>
+		{
+			var root = new GameObject("AdvEngine", typeof(AdvEngineMain));
+			// the backlog's row, with its voice icon's four animation frames
+			var row = root.transform.Find("UI/Root/Backlog/item").gameObject.AddComponent<AdvBacklog_Item>();
+			row.spr = new[] { new Sprite { name = "voice0" }, new Sprite { name = "voice1" }, new Sprite { name = "voice2" }, new Sprite { name = "voice3" } };
+		});
 		SceneManager.Register("title", () => new GameObject("title"));
+		SceneManager.Register("world", () =>
+		{
+			new GameObject("world").AddComponent<wlMain>().screenAroundEffect = Engine.CreatePrefab("prefabs/world/ScreenAroundEffect");
+			new GameObject("BackGround");
+		});
+		SceneManager.Register("quest", () => new GameObject("quest", typeof(qsMain)));
+		// the debug overlays, loaded over a running game (host: --scene world,debug)
+		SceneManager.Register("debug", () =>
+		{
+			new GameObject("SaveDebugArea", typeof(SaveDebugArea));
+			new GameObject("dbgGCInfo", typeof(dbgGCInfo));
+			new GameObject("dbgTouchInfo", typeof(dbgTouchInfo));
+			new GameObject("SaveDebug", typeof(SaveDebugRoot), typeof(SaveDebugRoute), typeof(SaveDebugFlagList), typeof(SaveDebugHaveItem),
+				typeof(dbgPadInfo), typeof(dbgSystemInfo), typeof(dbgInputValue));
+		});
 
 		Engine.RegisterPrefab("prefabs/saveload/uiSaveLoadList", root => root.transform.Find("Canvas/List/item").gameObject.AddComponent<uiSaveLoadDefUI_Item>());
+		Engine.RegisterPrefab("prefabs/gallery/uiGallery", root => root.transform.Find("Scenario/List/item").gameObject.AddComponent<uiGallery_ScenarioItem>());
+		Engine.RegisterPrefab("prefabs/common/uiKeyConfig", root => root.transform.Find("List/item").gameObject.AddComponent<uiKeyConfig_ListItem>());
+		// uiTalk finds its parts by bare name; uiShowItem's scripts are looked up by no one
+		Engine.RegisterPrefab("prefabs/talk/TalkWindow", root => { foreach (string path in new[] { "BaseImage/Items/Item", "BaseImage/NoItems", "Cursor/Cursor1", "Cursor/Cursor2", "ArrowUp", "ArrowDown" }) root.transform.Find(path); });
+		Engine.RegisterPrefab("prefabs/showItem/ShowItem", root => { root.AddComponent<uiShowItem>(); root.transform.Find("ShowItemMain").gameObject.AddComponent<uiShowItemMain>(); });
 	}
 }

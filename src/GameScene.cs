@@ -60,6 +60,23 @@ public class GameScene : MonoBehaviour
 	}
 
 	/// <summary>
+	/// ワールドマップへ.
+	/// </summary>
+	public static void shiftWorld( float fadeTime )
+	{
+		Shift( "world", fadeTime );
+	}
+
+	/// <summary>
+	/// エリア(クエスト)へ. 今いるエリアとして保存する.
+	/// </summary>
+	public static void shiftQuest( int areaID, float fadeTime )
+	{
+		dbSavedata.SetSaveAreaID( areaID );
+		Shift( "quest", fadeTime );
+	}
+
+	/// <summary>
 	/// 移動先のパートが PartShiftEnd() を呼ぶまで切り替え中.
 	/// </summary>
 	public static bool isPartShifting()

@@ -2,7 +2,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// システム・メニュー文字列のデータベース.
-/// Initialize() でデータを読み込み、読み込み完了で isInitialized() が true になる.
+/// Initialize() で文字列と各データベース(dbScripterText, dbArea, dbEvent)を読み込み、
+/// 読み込み完了で isInitialized() が true になる.
 /// </summary>
 public class dbCore
 {
@@ -12,11 +13,16 @@ public class dbCore
 
 	public static void Initialize()
 	{
-		loadCount = 3;
+		loadCount = 8;
 		string dir = GameCore.getGameBase() + "/system/string/";
 		GameFs.LoadFile( ( bytes, objects ) => { strSystem = dbTable.ParseStrings( bytes ); loadCount--; }, dir + "system" );
 		GameFs.LoadFile( ( bytes, objects ) => { strMenu = dbTable.ParseStrings( bytes ); loadCount--; }, dir + "menu" );
 		GameFs.LoadFile( ( bytes, objects ) => { dbScripterText.SetData( dbTable.ParseStrings( bytes ) ); loadCount--; }, dir + "scripter" );
+		GameFs.LoadFile( ( bytes, objects ) => { dbArea.SetData( dbTable.Parse( bytes ) ); loadCount--; }, GameCore.getGameBase() + "/system/area" );
+		GameFs.LoadFile( ( bytes, objects ) => { dbEvent.SetData( dbTable.ParseStrings( bytes ) ); loadCount--; }, GameCore.getGameBase() + "/system/event" );
+		GameFs.LoadFile( ( bytes, objects ) => { dbArea.SetCharaData( dbTable.Parse( bytes ) ); loadCount--; }, GameCore.getGameBase() + "/system/areachara" );
+		GameFs.LoadFile( ( bytes, objects ) => { dbChara.SetHearData( dbTable.Parse( bytes ) ); loadCount--; }, GameCore.getGameBase() + "/system/hear" );
+		GameFs.LoadFile( ( bytes, objects ) => { dbSavedata.SetItemData( dbTable.Parse( bytes ) ); loadCount--; }, GameCore.getGameBase() + "/system/item" );
 	}
 
 	public static bool isInitialized()

@@ -19,6 +19,16 @@ public class dbSavedata
 	}
 
 	/// <summary>
+	/// 時間帯.
+	/// </summary>
+	public enum TimeZone
+	{
+		Noon,
+		Evening,
+		Night,
+	}
+
+	/// <summary>
 	/// システムデータ(全スロット共通).
 	/// </summary>
 	[Serializable]
@@ -43,7 +53,29 @@ public class dbSavedata
 		public int storyProgress;
 		public AdvRoute route;
 		public double playTime;
-		public Dictionary<int, int> flags = new Dictionary<int, int>();
+		public Dictionary<string, int> flags = new Dictionary<string, int>();
+		public int saveAreaID;
+		public TimeZone timeZone;
+		public List<int> openAreas = new List<int>();
+		public List<int> newAreas = new List<int>();
+		public int nowAdvBgm = -1;
+		public bool advBgmCompelContinue;
+		public List<AreaChara> areaCharas = new List<AreaChara>();
+		public List<int> haveItems = new List<int>();	// 持っているアイテム(手に入れた順)
+	}
+
+	/// <summary>
+	/// エリアに配置されているキャラクター(コマ).
+	/// </summary>
+	[Serializable]
+	public class AreaChara
+	{
+		public int areaID;
+		public int CharaID;
+		public string EntryName;
+		public string coma_inside_image;
+		public string coma_bg_image;
+		public bool coma_isDisp;
 	}
 
 	/// <summary>
@@ -120,6 +152,9 @@ public class dbSavedata
 	public static void SetGameStartParameter()
 	{
 		local = new LocalData();
+		local.saveAreaID = GameCore.dbgFirstAreaID;
+		local.openAreas.AddRange( dbArea.GetStartOpenAreas() );
+		local.areaCharas.AddRange( dbArea.GetStartAreaCharas() );
 		ResetPlayTime();
 	}
 
@@ -147,6 +182,7 @@ public class dbSavedata
 	public static bool isHeroineVoiceTypeAya()	{ return sys.heroineVoiceAya; }
 	public static bool isGameClear()			{ return sys.gameClear; }
 	public static bool isGalleryOpen()			{ return sys.galleryOpen; }
+	public static void SetGalleryOpen( bool open )	{ sys.galleryOpen = open; }
 
 	public static void SetListSaveFocusPos( int pos )	{ sys.listSaveFocusPos = pos; }
 	public static int GetListSaveFocusPos()				{ return sys.listSaveFocusPos; }
@@ -163,15 +199,101 @@ public class dbSavedata
 	public static string GetChapterName()			{ return dbCore.GetStrMenu( 100 + GetStoryProgressChapter() ); }
 	public static AdvRoute GetRoute()				{ return local.route; }
 
-	public static int GetFlag( int id )
+	public static int GetFlag( string name )
 	{
 		int value;
-		return local.flags.TryGetValue( id, out value ) ? value : 0;
+		return local.flags.TryGetValue( name, out value ) ? value : 0;
 	}
-	public static void SetFlag( int id, int value )
+	public static void SetFlag( string name, int value )
 	{
-		local.flags[id] = value;
+		local.flags[name] = value;
 	}
+
+	//-------------------------------------------------------------------------
+	// ワールドマップ
+	//-------------------------------------------------------------------------
+	public static int GetSaveAreaID()					{ return local.saveAreaID; }
+	public static void SetSaveAreaID( int areaID )		{ local.saveAreaID = areaID; }
+	public static TimeZone GetNowTimeZone()				{ return local.timeZone; }
+	public static void SetNowTimeZone( TimeZone zone )	{ local.timeZone = zone; }
+	public static bool WorldAreaIsOpen( int areaID )	{ return local.openAreas.Contains( areaID ); }
+	public static bool WorldIsNew( int areaID )			{ return local.newAreas.Contains( areaID ); }
+
+	public static void WorldSetNew( int areaID, bool isNew )
+	{
+		local.newAreas.Remove( areaID );
+		if( isNew ) local.newAreas.Add( areaID );
+	}
+
+	public static string GetTimeZoneStr( TimeZone zone )	{ return zone.ToString(); }
+
+	/// <summary>
+	/// エリアにいるキャラクターの数.
+	/// </summary>
+	public static int QuestAreaComaEnum( int areaID )
+	{
+		return local.areaCharas.FindAll( c => c.areaID == areaID ).Count;
+	}
+
+	public static AreaChara QuestAreaComaEnumGetInfo( int areaID, int index )
+	{
+		return local.areaCharas.FindAll( c => c.areaID == areaID )[ index ];
+	}
+
+	//-------------------------------------------------------------------------
+	// ADVのBGM
+	//-------------------------------------------------------------------------
+	public static int GetNowAdvBGM()							{ return local.nowAdvBgm; }
+	public static void SetNowAdvBGM( int id )					{ local.nowAdvBgm = id; }
+	/// <summary>
+	/// スクリプトが終わってもADVのBGMを鳴らし続けるか.
+	/// </summary>
+	public static bool isAdvBgmCompelContinueMode()				{ return local.advBgmCompelContinue; }
+	public static void SetAdvBgmCompelContinueMode( bool flag )	{ local.advBgmCompelContinue = flag; }
+
+	/// <summary>
+	/// エリアを開く(新しく開いたエリアには NEW が付く).
+	/// </summary>
+	public static void WorldOpenArea( int areaID )
+	{
+		if( WorldAreaIsOpen( areaID ) ) return;
+		local.openAreas.Add( areaID );
+		WorldSetNew( areaID, true );
+	}
+
+	//-------------------------------------------------------------------------
+	// アイテム(アイテム表は dbCore が読み込む: id, 名前, 説明, 画像)
+	//-------------------------------------------------------------------------
+	private static Dictionary<int, string[]> itemTable = new Dictionary<int, string[]>();
+
+	public static void SetItemData( List<string[]> rows )
+	{
+		itemTable = new Dictionary<int, string[]>();
+		foreach( string[] cols in rows ) itemTable[ int.Parse( cols[0] ) ] = cols;
+	}
+
+	/// <summary>
+	/// アイテムを手に入れる(持っていれば何もしない).
+	/// </summary>
+	public static void AddHaveItem( int id )
+	{
+		if( !local.haveItems.Contains( id ) ) local.haveItems.Add( id );
+	}
+
+	/// <summary>
+	/// 持っているアイテムの数. 以下の index は手に入れた順の番号.
+	/// </summary>
+	public static int EnumHaveItem()							{ return local.haveItems.Count; }
+	public static int EnumHaveItemGetID( int index )			{ return local.haveItems[ index ]; }
+	public static string EnumHaveItemGetName( int index )		{ return itemTable[ local.haveItems[ index ] ][1]; }
+	public static string EnumHaveItemGetExplain( int index )	{ return itemTable[ local.haveItems[ index ] ][2]; }
+	public static string EnumHaveItemGetImagePath( int index )	{ return GameCore.CreateShowItemPartsPath( itemTable[ local.haveItems[ index ] ][3] ); }
+
+	/// <summary>
+	/// クエスト固有の「聞けることがない」「見せるアイテムがない」文言. 無い(空)ときは画面が共通の文言を出す.
+	/// </summary>
+	public static string GetQuestHearNoTopicText()	{ return string.Empty; }
+	public static string GetQuestShowNoItemText()	{ return string.Empty; }
 
 	//-------------------------------------------------------------------------
 	// プレイ時間

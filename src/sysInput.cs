@@ -107,6 +107,8 @@ public class sysInput : MonoBehaviour
 	public static void SetKeymapPad( string entryName, KeyCode keyCode, int playerNo )	{ Pad().SetKeymapPad( entryName, keyCode ); }
 	public static void SetKeymapAxis1( string entryName, string axisName, float axisDir, int playerNo )	{ Pad().SetKeymapAxis1( entryName, axisName, axisDir ); }
 	public static void SetKeymapAxis2( string entryName, string axisName, float axisDir, int playerNo )	{ Pad().SetKeymapAxis2( entryName, axisName, axisDir ); }
+	public static KeyCode GetKeymapKbd( string entryName )	{ return Pad().GetKeymapKeyCodeStringKbd( entryName ); }
+	public static KeyCode GetKeymapPad( string entryName )	{ return Pad().GetKeymapKeyCodeStringPad( entryName ); }
 
 	/// <summary>
 	/// キー割り当ての書き出し(システムデータ保存用).
@@ -119,6 +121,7 @@ public class sysInput : MonoBehaviour
 	//-------------------------------------------------------------------------
 	public static bool Trg( string entryName, int playerNo = 0 )	{ return Pad().Trg( entryName ); }
 	public static bool Rep( string entryName, int playerNo = 0 )	{ return Pad().Rep( entryName ); }
+	public static bool Now( string entryName, int playerNo = 0 )	{ return Pad().Now( entryName ); }
 	public static bool AnyRep()										{ return Pad().AnyRep(); }
 
 	//-------------------------------------------------------------------------

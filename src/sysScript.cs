@@ -1,15 +1,52 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
 /// <summary>
-/// スクリプトの読み込み管理.
+/// ADVスクリプト. content の game/ja/script/&lt;パス&gt; を読み込み、1行ずつ AdvEngineMain に実行させる.
+/// 1行はタブ区切りで、先頭がコマンド(msg, flag, progress, area, time).
 /// </summary>
 public class sysScript
 {
 	private static int initializeRunning;
 
+	private string path = string.Empty;
+
 	/// <summary>
-	/// 初期化中の読み込みがあれば true.
+	/// 読み込み中のスクリプトがあれば true.
 	/// </summary>
 	public static bool isInitializeRunningAll()
 	{
 		return initializeRunning > 0;
+	}
+
+	public string GetPath()
+	{
+		return path;
+	}
+
+	/// <summary>
+	/// 読み込んで最後の行まで実行する.
+	/// </summary>
+	public IEnumerator Run( string scriptPath )
+	{
+		path = scriptPath;
+		byte[] data = null;
+		bool loaded = false;
+		initializeRunning++;
+		GameFs.LoadFile( ( bytes, objects ) => { data = bytes; loaded = true; }, GameCore.CreateScriptPath( scriptPath ) );
+		while( !loaded ) yield return null;
+		initializeRunning--;
+
+		if( data == null )
+		{
+			Debug.LogError( "script not found: " + scriptPath );
+			yield break;
+		}
+		foreach( string[] line in dbTable.Parse( data ) )
+		{
+			IEnumerator wait = AdvEngineMain.Execute( line );
+			if( wait != null ) yield return wait;
+		}
 	}
 }

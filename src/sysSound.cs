@@ -118,6 +118,61 @@ public class sysSound : MonoBehaviour
 
 	public static void PlaySystemSe( string path )	{ if( mine != null ) Play( mine.systemSe, path ); }
 
+	/// <summary>
+	/// BGM(ループ). 同じ曲が鳴っていれば何もしない.
+	/// </summary>
+	public static void PlayBgm( string path )
+	{
+		if( mine == null ) return;
+		AudioSource now = mine.bgm[0];
+		if( now.isPlaying && now.clip != null && path.EndsWith( "/" + now.clip.name ) ) return;
+		now.Stop();
+		now.loop = true;
+		Play( new AudioSource[]{ now }, path );
+	}
+
+	public static void StopBgm()
+	{
+		if( mine == null ) return;
+		foreach( AudioSource src in mine.bgm ) src.Stop();
+	}
+
+	static void Pause( AudioSource[] channels, bool pause )
+	{
+		foreach( AudioSource src in channels )
+		{
+			if( pause ) src.Pause(); else src.UnPause();
+		}
+	}
+
+	public static void PauseSe( bool pause )	{ if( mine != null ) { Pause( mine.se, pause ); Pause( mine.loopSe, pause ); } }
+	public static void PauseVoice( bool pause )	{ if( mine != null ) Pause( mine.voice, pause ); }
+
+	public static void StopSe()
+	{
+		if( mine == null ) return;
+		foreach( AudioSource src in mine.se ) src.Stop();
+		foreach( AudioSource src in mine.loopSe ) src.Stop();
+	}
+
+	public static void PlayVoice( string path )
+	{
+		if( mine == null ) return;
+		StopVoice();
+		Play( mine.voice, path );
+	}
+
+	public static void StopVoice()
+	{
+		if( mine == null ) return;
+		foreach( AudioSource src in mine.voice ) src.Stop();
+	}
+
+	public static bool isPlayingVoice()
+	{
+		return mine != null && System.Array.Exists( mine.voice, c => c.isPlaying );
+	}
+
 	void Update()
 	{
 		// ボイス再生中はBGMを下げる

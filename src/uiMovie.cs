@@ -130,7 +130,7 @@ public class uiMovie : MonoBehaviour
 					yield return null;
 				}
 
-				if (yesno.GetResult() == uiYesNo.RESULT.YES)
+				if (yesno.GetResult() == YesNoResult.YES)
 				{
 					m_BlackImageObj.DOFade(1, blackTime);
 					// Let the fade to full black finish before stopping, so the cut is hidden.

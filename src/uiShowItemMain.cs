@@ -4,7 +4,6 @@ using UnityEngine.EventSystems;
 using System.Collections;
 using DG.Tweening;
 
-using AdvDataTypes;
 
 public class uiShowItemMain : MonoBehaviour
 {

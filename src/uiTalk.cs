@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using DBIN_Command;
 
 /// <summary>
 /// Topic window for one character. Only one exists at a time, and its result is kept in static

@@ -132,6 +132,13 @@ namespace UnityEngine
 		/// <summary>Host hook: the scripts a prefab's blank placeholder carries, by asset path without extension.</summary>
 		static readonly Dictionary<string, Action<GameObject>> prefabs = new Dictionary<string, Action<GameObject>>(StringComparer.OrdinalIgnoreCase);
 		public static void RegisterPrefab(string path, Action<GameObject> build) { prefabs[path] = build; }
+		/// <summary>Host hook: a blank prefab asset (outside the scene) for a scene's serialized reference.</summary>
+		public static GameObject CreatePrefab(string path)
+		{
+			GameObject go = GameObject.CreateAsset(path.Substring(path.LastIndexOf('/') + 1));
+			BuildPrefab(path, go);
+			return go;
+		}
 		internal static void BuildPrefab(string path, GameObject go)
 		{
 			if (prefabs.TryGetValue(path, out Action<GameObject> build)) build(go);

@@ -1,6 +1,7 @@
 // Stand-in for Unity's UI (UnityEngine.UI, UnityEngine.EventSystems, CanvasGroup, Material):
 // components that keep the state the game sets; nothing is drawn. Not Unity's code.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -31,6 +32,7 @@ namespace UnityEngine
 	{
 		public Texture2D texture { get; internal set; }
 		public Rect rect { get; internal set; }
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) { return new Sprite { texture = texture, rect = rect }; }
 	}
 
 	public class Font : Object { }
@@ -52,6 +54,7 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		public Color color { get; set; } = Color.white;
+		public Texture mainTexture { get; set; }
 		public Material(Material source) { if (source != null) { name = source.name; color = source.color; } }
 	}
 }
@@ -59,8 +62,16 @@ namespace UnityEngine
 namespace UnityEngine.EventSystems
 {
 	public class UIBehaviour : MonoBehaviour { }
+	/// <summary>Lets 2D colliders take pointer input while enabled.</summary>
+	public class Physics2DRaycaster : UIBehaviour { }
 
-	public class EventSystem : UIBehaviour
+	public class PointerEventData
+	{
+		public PointerEventData(EventSystem eventSystem) { }
+		public Vector2 position { get; set; }
+	}
+
+	public partial class EventSystem : UIBehaviour
 	{
 		public static EventSystem current { get; private set; }
 		public GameObject currentSelectedGameObject { get; private set; }
@@ -73,15 +84,38 @@ namespace UnityEngine.UI
 {
 	using UnityEngine.EventSystems;
 
-	public class Graphic : UIBehaviour
+	public abstract class Graphic : UIBehaviour
 	{
 		public virtual Color color { get; set; } = Color.white;
 		public virtual Material material { get; set; }
 		public bool raycastTarget { get; set; } = true;
 		public RectTransform rectTransform { get { return (RectTransform)transform; } }
+
+		bool verticesDirty;
+		Color drawnColor;
+		Rect drawnRect;
+		System.Collections.Generic.List<UIVertex> drawn;
+		/// <summary>Marks the mesh for a rebuild before it is next drawn.</summary>
+		public void SetVerticesDirty() { verticesDirty = true; }
+		/// <summary>
+		/// Host hook: the triangles' vertices as drawn now (VertexHelper.Draw in MeshEffect.cs), built
+		/// again when read after SetVerticesDirty or a change of colour or rect, as Unity rebuilds them.
+		/// </summary>
+		public System.Collections.Generic.List<UIVertex> drawnVertices
+		{
+			get
+			{
+				if (drawn == null || verticesDirty || drawnColor != color || !drawnRect.Equals(rectTransform.rect))
+				{
+					verticesDirty = false; drawnColor = color; drawnRect = rectTransform.rect;
+					drawn = VertexHelper.Draw(this);
+				}
+				return drawn;
+			}
+		}
 	}
 
-	public class MaskableGraphic : Graphic { }
+	public abstract class MaskableGraphic : Graphic { }
 
 	public class Text : MaskableGraphic
 	{
@@ -103,10 +137,32 @@ namespace UnityEngine.UI
 
 	public class Selectable : UIBehaviour
 	{
+		public enum Transition { None, ColorTint, SpriteSwap, Animation }
 		public bool interactable { get; set; } = true;
+		public Transition transition { get; set; } = Transition.ColorTint;
+		Graphic targetGraphic_;
+		/// <summary>As when the component is added in the editor: the object's own graphic (an Image on a placeholder).</summary>
+		public Graphic targetGraphic
+		{
+			get { return targetGraphic_ ?? (targetGraphic_ = GetComponents<Graphic>().FirstOrDefault() ?? GetComponent<Image>()); }
+			set { targetGraphic_ = value; }
+		}
 	}
 
-	public class Button : Selectable { }
+	public class Button : Selectable
+	{
+		public SpriteState spriteState { get; set; }
+	}
+
+	public struct SpriteState
+	{
+		public Sprite highlightedSprite { get; set; }
+		public Sprite pressedSprite { get; set; }
+		public Sprite disabledSprite { get; set; }
+	}
+
+	/// <summary>Lets the canvas take pointer input while enabled.</summary>
+	public class GraphicRaycaster : Behaviour { }
 }
 
 namespace UnityEngine.Events

@@ -30,7 +30,7 @@ public class BootTests
 	{
 		Assert.Equal(dbCore.GetStrSystem(32), fx.FirstPrompt);
 		Assert.True(File.Exists(SystemSave));
-		Assert.Equal("title", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.Equal("title", fx.SceneAfterBoot);
 	}
 
 	[Fact]

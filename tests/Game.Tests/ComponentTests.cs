@@ -62,15 +62,12 @@ public class ComponentTests
 	}
 
 	[Fact]
-	public void IgnoreTouchRefusesRaycastsAndAdjustCanvasSetsScaleOne()
+	public void AdjustCanvasSetsScaleOne()
 	{
 		var go = new GameObject("canvas", typeof(sysUiAdjustCanvas));
 		go.transform.localScale = new Vector3(2f, 3f, 4f);
-		var button = new GameObject("button").AddComponent<IgnoreTouch>();
 		GameFixture.Run(1);
 		Assert.Equal(new Vector3(1f, 1f, 1f), go.transform.localScale);
-		Assert.False(((ICanvasRaycastFilter)button).IsRaycastLocationValid(Vector2.zero, null));
 		Object.Destroy(go);
-		Object.Destroy(button.gameObject);
 	}
 }

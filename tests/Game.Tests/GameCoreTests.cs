@@ -23,7 +23,7 @@ public class GameCoreTests
 		Assert.Equal("bgm/019", GameCore.CreateBgmPath(19));
 		Assert.Equal("00/00_0012", GameCore.CreateSePath(12));
 		Assert.Equal("game/ja/script/text/c01", GameCore.CreateScriptTextDataPath("a/b/c01"));
-		Assert.Equal("click/00/x", GameCore.GetClickObjectScriptPath("x"));
+		Assert.Equal("click/" + dbSavedata.GetStoryProgressChapter().ToString("D2") + "/x", GameCore.GetClickObjectScriptPath("x"));
 		Assert.Equal(dbCore.GetStrSystem(54), GameCore.GetRouteName(dbSavedata.AdvRoute.Hime));
 		Assert.Equal(dbCore.GetStrSystem(53), GameCore.GetRouteName((dbSavedata.AdvRoute)99));
 		Assert.Equal("L/R", GameCore.GetSystemButtonStr(GameCore.SystemButtonType.LR));

@@ -30,6 +30,8 @@ public class GameFixture : IDisposable
 	/// <summary>(progress text, file-number text, bar width, bar shown) each time one changed.</summary>
 	public readonly List<Tuple<string, string, float, bool>> InstallSteps = new List<Tuple<string, string, float, bool>>();
 	public readonly string FirstPrompt;
+	/// <summary>The scene the boot ended on.</summary>
+	public readonly string SceneAfterBoot;
 
 	public GameFixture()
 	{
@@ -54,6 +56,7 @@ public class GameFixture : IDisposable
 		Press(KeyCode.Return);
 		RunUntilLogged("LoadScene title");
 		Run(30);
+		SceneAfterBoot = SceneManager.GetActiveScene().name;
 	}
 
 	static string Text(Transform parent, string name) { return parent.Find(name).GetComponent<UnityEngine.UI.Text>().text; }

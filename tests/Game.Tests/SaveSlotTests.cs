@@ -45,10 +45,10 @@ public class SaveSlotTests
 	[Fact]
 	public void SaveShowsTheSlotInTheListAndLoadRestoresTheState()
 	{
-		dbSavedata.SetFlag(5, 42);
+		dbSavedata.SetFlag("slot_test", 42);
 		Save(1);
 		Assert.True(File.Exists(Slot(1)));
-		dbSavedata.SetFlag(5, 0);
+		dbSavedata.SetFlag("slot_test", 0);
 
 		uiSaveLoad.LoadGame();
 		GameFixture.RunUntil(() => Row(1) != null && Row(1).gameObject.activeSelf);
@@ -57,7 +57,7 @@ public class SaveSlotTests
 		Assert.Equal(dbSavedata.GetChapterName(), RowText(1, "txtTitleName"));
 		Assert.StartsWith("プレイ時間", RowText(1, "txtSubTitleName"));
 		Assert.Matches(@"^\d{4}/\d\d/\d\d/ \d\d:\d\d:\d\d$", RowText(1, "txtSaveDate"));
-		Assert.Equal("SaveIcon_000", Row(1).Find("saveIconObj/body").GetComponent<Image>().sprite.name);
+		Assert.Equal("SaveIcon_" + uiSaveLoad.getGameSaveIconNumber(dbSavedata.GetStoryProgressChapter()).ToString("D3"), Row(1).Find("saveIconObj/body").GetComponent<Image>().sprite.name);
 		Assert.Equal(dbCore.GetStrSystem(45), RowText(0, "txtNoData"));
 		// the list opens on the latest save, the other rows dimmed
 		Assert.Equal(1f, Row(1).GetComponent<CanvasGroup>().alpha);
@@ -66,7 +66,7 @@ public class SaveSlotTests
 		GameFixture.RunUntil(() => GameFixture.Find<uiYesNo>() != null);
 		GameFixture.Press(KeyCode.Return);
 		GameFixture.RunUntil(() => !uiSaveLoad.isRun());
-		Assert.Equal(42, dbSavedata.GetFlag(5));
+		Assert.Equal(42, dbSavedata.GetFlag("slot_test"));
 		Assert.True(uiSaveLoad.isCompleteLoaded());
 		uiSaveLoad.SetLoadFinish();
 	}

@@ -1,0 +1,38 @@
+using UnityEngine;
+using System.Collections;
+
+/// <summary>
+/// クエスト(エリア)画面. 共通システムを待ってフェードインし、キャンセルでワールドマップに戻る.
+/// </summary>
+public class qsMain : MonoBehaviour
+{
+	private static string lookPointName = string.Empty;
+	private bool ready;
+
+	/// <summary>
+	/// クリックで選ばれた地点の名前.
+	/// </summary>
+	public static string getLookPointName()
+	{
+		return lookPointName;
+	}
+
+	IEnumerator Start()
+	{
+		GameCommon.CreateSceneAuto();
+		while( !GameCommon.isInitialized() ) yield return null;
+		GameScene.ScreenFadeEnd( 0.5f );
+		GameScene.PartShiftEnd();
+		ready = true;
+	}
+
+	void Update()
+	{
+		if( ready && !AdvEngineMain.isScriptRun() && sysInput.Trg( GameKey.Back ) )
+		{
+			ready = false;
+			GameSound.PlaySystemSE( "cancel" );
+			GameScene.shiftWorld( 0.25f );
+		}
+	}
+}

@@ -1,0 +1,31 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// キー設定一覧の1行: 動作の名前と、今の割り当て(キーボードかパッド).
+/// </summary>
+public class uiKeyConfig_ListItem : UIBehaviour, sysUiScrollViewItemInterface
+{
+	public Text txtName;
+	public Text txtKey;
+	private int m_Index = -1;
+
+	public void UpdateItem( int index )
+	{
+		m_Index = index;
+		txtName.text = GameKey.GetKeyTitleName( index );
+	}
+
+	public void ClickItem( int index )
+	{
+		uiKeyConfig_List.getObj().startKeyWait( GameKey.GetKeyName( index ) );
+	}
+
+	void Update()
+	{
+		if( m_Index < 0 ) return;
+		string key = GameKey.GetKeyName( m_Index );
+		txtKey.text = ( uiKeyConfig.isModeGamePad() ? sysInput.GetKeymapPad( key ) : sysInput.GetKeymapKbd( key ) ).ToString();
+	}
+}

@@ -1,0 +1,177 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The screens script lines start: a choice, a character's topics, showing an item, a movie, game over.</summary>
+[Collection("Game")]
+public class ScriptScreenTests
+{
+	public ScriptScreenTests(GameFixture fx) { }
+
+	static Text Message { get { return GameObject.Find("AdvEngine/UI/Root/MessageWindow/txtMessage")?.GetComponent<Text>(); } }
+
+	static Text TextOf(string root, string name) { return GameObject.Find(root).FindDeep(name).GetComponent<Text>(); }
+
+	/// <summary>The texts of the rows below a list (its hidden template left out).</summary>
+	static string[] Rows(string list)
+	{
+		return GameObject.Find(list).transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.Find("Text").GetComponent<Text>().text).ToArray();
+	}
+
+	/// <summary>Runs the script until the condition holds, then lets the screen finish opening.</summary>
+	static void Start(string path, Func<bool> shown)
+	{
+		AdvEngineMain.StartScript(path);
+		GameFixture.RunUntil(shown);
+		GameFixture.Run(30);
+	}
+
+	/// <summary>Presses keys, then runs until the script has ended (reading the messages it shows on the way).</summary>
+	static string[] Finish(params KeyCode[] keys)
+	{
+		foreach (KeyCode k in keys) GameFixture.Press(k);
+		var seen = new System.Collections.Generic.List<string>();
+		GameFixture.RunUntil(() =>
+		{
+			if (Message != null && Message.gameObject.activeInHierarchy && Message.text != seen.LastOrDefault()) { seen.Add(Message.text); GameFixture.Press(KeyCode.Return); }
+			return !AdvEngineMain.isScriptRun();
+		});
+		return seen.ToArray();
+	}
+
+	[Fact]
+	public void AThreeWayChoicePutsTheNumberPickedInTheFlag()
+	{
+		dbSavedata.SetGameStartParameter();
+		AdvEngineMain.StartScript("sample/select");
+		GameFixture.RunUntil(() => Message != null && Message.text == "どこへ行こう？");
+		GameFixture.Press(KeyCode.Return);
+		GameFixture.RunUntil(() => GameObject.Find("AdvEngine/UI/Root/SelectWindow/Items")?.transform.childCount == 3);
+		GameFixture.Run(30);
+		Assert.Equal(new[] { "松江城", "宍道湖", "塩見縄手" }, Rows("AdvEngine/UI/Root/SelectWindow/Items"));
+		Finish(KeyCode.DownArrow, KeyCode.Return);
+		Assert.Equal(2, dbSavedata.GetFlag("sample_where"));
+		Assert.Null(GameObject.Find("AdvEngine/UI/Root/SelectWindow"));
+	}
+
+	[Fact]
+	public void TalkListsTheTopicsRunsThePickedOnesScriptAndShowsTheNoTopicText()
+	{
+		const string list = "uiTalkWindow/BaseImage/Items";
+		Start("sample/talk", () => GameObject.Find(list + "/TalkItem1") != null);
+		Assert.Equal(new[] { "松江城のこと", "新しい生活のこと" }, Rows(list));
+		Assert.Equal(new[] { "新しい生活にはもう慣れた？" }, Finish(KeyCode.DownArrow, KeyCode.Return));
+		Assert.Null(GameObject.Find("uiTalkWindow"));
+
+		Start("sample/talk", () => GameObject.Find(list + "/TalkItem1") != null);
+		Assert.Empty(Finish(KeyCode.Escape));
+		Assert.True(uiTalk.IsCancel());
+
+		// a character with no topics: the notice, closed by any key
+		Start("sample/talk_none", () => GameObject.Find("uiTalkWindow") != null);
+		Assert.Equal(dbCore.GetStrMenu(18), TextOf("uiTalkWindow", "NoItems").text);
+		Assert.Empty(Finish(KeyCode.Return));
+		Assert.Null(GameObject.Find("uiTalkWindow"));
+	}
+
+	[Fact]
+	public void ShowItemPagesTheOwnedItemsAndRunsThePickedOnesScript()
+	{
+		dbSavedata.SetGameStartParameter();
+		Text name = null;
+		Start("sample/show_items", () => GameObject.Find("ShowItem/ShowItemMain") != null && (name = TextOf("ShowItem", "NameText")).text.Length > 0);
+		Func<string> page = () =>
+		{
+			var icon = GameObject.Find("ShowItem").FindDeep("IconImage").GetComponent<Image>();
+			var size = ((RectTransform)GameObject.Find("ShowItem").FindDeep("ItemIcon").transform).sizeDelta;
+			return string.Join(" ", TextOf("ShowItem", "itemtext_num").text, name.text, TextOf("ShowItem", "MemoText").text, icon.sprite.texture.name, size.x + "x" + size.y);
+		};
+		Assert.Equal("01/03 古い鍵 松江城の近くで拾った鍵。\n錆びついている。 item_01 360x180", page());
+		GameFixture.Press(KeyCode.RightArrow);
+		GameFixture.RunUntil(() => name.text == "お守り");
+		Assert.Equal("02/03 お守り 出雲大社のお守り。 item_02 180x360", page());
+		// Left from the first page goes round to the last
+		GameFixture.Press(KeyCode.LeftArrow);
+		GameFixture.RunUntil(() => name.text == "古い鍵");
+		GameFixture.Run(15);
+		GameFixture.Press(KeyCode.LeftArrow);
+		GameFixture.RunUntil(() => name.text == "地図");
+		Assert.Equal("03/03 地図 松江の古い地図。 item_03 360x360", page());
+		GameFixture.Run(15);
+		Assert.Equal(new[] { "ずいぶん古い地図だね。" }, Finish(KeyCode.Return));
+		Assert.Equal(3, uiShowItem.GetItemId());
+
+		Start("sample/show", () => GameObject.Find("ShowItem/ShowItemMain") != null);
+		Assert.Empty(Finish(KeyCode.Escape));
+		Assert.True(uiShowItem.IsCancel());
+
+		// with no items: the notice (the page counter then shows "01/00"), closed by Back
+		dbSavedata.SetGameStartParameter();
+		var log = GameFixture.LogDuring(() => Start("sample/show", () => GameObject.Find("ShowItem/ShowItemMain") != null));
+		Assert.DoesNotContain(log, l => l.Contains("Exception"));
+		Assert.Equal(dbCore.GetStrMenu(19), TextOf("ShowItem", "NoItems").text);
+		Assert.Empty(Finish(KeyCode.Escape));
+		Assert.Null(GameObject.Find("ShowItem"));
+	}
+
+	[Fact]
+	public void AMoviePlaysWithItsSubtitlesAndEnterAsksWhetherToSkipIt()
+	{
+		Text sub = null;
+		var log = GameFixture.LogDuring(() => Start("sample/movie", () => uiMovie.GetCurrentTimeMs() > 0 && (sub = TextOf("uiMovie", "subTitle_00")) != null));
+		Assert.Contains("VideoPlayer.Play op.mp4", log);
+		float start = Time.time;
+		GameFixture.RunUntil(() => sub.text.Length > 0);
+		Assert.Equal("この街には、古い言い伝えがある。", sub.text);
+		Assert.InRange(uiMovie.GetCurrentTimeMs(), 500, 600);
+		GameFixture.RunUntil(() => sub.text == "神々が集う国、出雲。");
+		Assert.InRange(uiMovie.GetCurrentTimeMs(), 2000, 2100);
+		Finish();
+		Assert.InRange(Time.time - start, 3.4f, 3.8f);
+		Assert.Null(GameObject.Find("uiMovie"));
+
+		// Enter pauses and asks; No goes on, Yes stops it
+		Start("sample/movie", () => uiMovie.GetCurrentTimeMs() > 1000);
+		GameFixture.Press(KeyCode.Return);
+		GameFixture.RunUntil(() => GameFixture.Find<uiYesNo>() != null);
+		int at = uiMovie.GetCurrentTimeMs();
+		Assert.Equal(dbCore.GetStrSystem(DB_SYSTEM.SKIPCONFIRMATION), GameFixture.Find<uiYesNo>().txtMessage.text);
+		GameFixture.Run(60);
+		Assert.True(uiMovie.isPause());
+		Assert.Equal(at, uiMovie.GetCurrentTimeMs());
+		GameFixture.Press(KeyCode.RightArrow);
+		GameFixture.Press(KeyCode.Return);
+		GameFixture.Run(30);
+		Assert.False(uiMovie.isPause());
+		Assert.InRange(uiMovie.GetCurrentTimeMs(), at + 400, at + 600);
+		GameFixture.Press(KeyCode.Return);
+		GameFixture.RunUntil(() => GameFixture.Find<uiYesNo>() != null);
+		Finish(KeyCode.Return);
+		Assert.True(Time.time - start < 7f, "the skipped movie played to its end");
+		Assert.Null(GameObject.Find("uiMovie"));
+	}
+
+	[Fact]
+	public void GameOverStopsTheMusicFadesOutAndLoadsTheTitle()
+	{
+		GameSound.PlayPartBgm(19);
+		AudioSource bgm = GameObject.Find("sysSound/Bgm0").GetComponent<AudioSource>();
+		GameFixture.Run(2);
+		Assert.True(bgm.isPlaying);
+		AdvEngineMain.StartScript("sample/gameover");
+		GameFixture.Run(10);
+		Assert.False(bgm.isPlaying);
+		GameFixture.RunUntilLogged("LoadScene title");
+		Assert.Equal("title", SceneManager.GetActiveScene().name);
+		Assert.Equal(1f, GameFixture.Find<GameScene>().transform.Find("Fade").GetComponent<CanvasGroup>().alpha);
+		// the title part ends the shift and fades in; then the game-over screen goes and the script ends
+		GameFixture.Run(120);
+		if (GameScene.isPartShifting()) { GameScene.PartShiftEnd(); GameScene.ScreenFadeEnd(0f); }
+		Finish();
+		Assert.False(uiGameover.isRun());
+		Assert.Null(GameObject.Find("uiGameover"));
+	}
+}
