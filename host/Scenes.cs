@@ -35,13 +35,25 @@ public static class Scenes
 			var row = root.transform.Find("UI/Root/Backlog/item").gameObject.AddComponent<AdvBacklog_Item>();
 			row.spr = new[] { new Sprite { name = "voice0" }, new Sprite { name = "voice1" }, new Sprite { name = "voice2" }, new Sprite { name = "voice3" } };
 		});
-		SceneManager.Register("title", () => new GameObject("title"));
+		SceneManager.Register("title", () => new GameObject("title", typeof(titleMain)));
 		SceneManager.Register("world", () =>
 		{
 			new GameObject("world").AddComponent<wlMain>().screenAroundEffect = Engine.CreatePrefab("prefabs/world/ScreenAroundEffect");
 			new GameObject("BackGround");
 		});
-		SceneManager.Register("quest", () => new GameObject("quest", typeof(qsMain)));
+		SceneManager.Register("quest", () =>
+		{
+			new GameObject("quest", typeof(qsMain));
+			// the haze spawns copies of its hidden template; the around effect pauses the parts it has
+			var moya = new GameObject("qsMoyaControl").AddComponent<qsMoyaControl>();
+			moya.m_Moya.SetActive(false);
+			moya.spr = new Sprite { name = "moya" };
+			new GameObject("qsUgoBackGroup", typeof(qsUgoBackGroup));
+			var around = new GameObject("ScreenAroundEffect", typeof(ScreenAroundEffect));
+			around.transform.Find("Smoke").gameObject.AddComponent<ParticleSystem>();
+			foreach (string line in new[] { "LineTop", "LineBottom" }) around.transform.Find(line).gameObject.AddComponent<qsFrameLine>();
+			new GameObject("qsPlaceName", typeof(qsPlaceName));
+		});
 		// the debug overlays, loaded over a running game (host: --scene world,debug)
 		SceneManager.Register("debug", () =>
 		{
@@ -58,5 +70,7 @@ public static class Scenes
 		// uiTalk finds its parts by bare name; uiShowItem's scripts are looked up by no one
 		Engine.RegisterPrefab("prefabs/talk/TalkWindow", root => { foreach (string path in new[] { "BaseImage/Items/Item", "BaseImage/NoItems", "Cursor/Cursor1", "Cursor/Cursor2", "ArrowUp", "ArrowDown" }) root.transform.Find(path); });
 		Engine.RegisterPrefab("prefabs/showItem/ShowItem", root => { root.AddComponent<uiShowItem>(); root.transform.Find("ShowItemMain").gameObject.AddComponent<uiShowItemMain>(); });
+		// MAX mode's belt sprites, one a belt stage
+		Engine.RegisterPrefab("prefabs/MaxMode/uiMaxMode", root => root.AddComponent<uiMaxMode>().maxModeSprite = new[] { new Sprite { name = "belt1" }, new Sprite { name = "belt2" }, new Sprite { name = "belt3" }, new Sprite { name = "belt4" } });
 	}
 }

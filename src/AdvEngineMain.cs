@@ -110,6 +110,7 @@ public class AdvEngineMain : MonoBehaviour
 		case "show":		return mine.ShowItem();
 		case "movie":		uiMovie.Create( line[1] ); return mine.WaitWhile( uiMovie.isRun );
 		case "gameover":	uiGameover.Create(); return mine.WaitWhile( uiGameover.isRun );
+		case "maxmode":		return mine.MaxMode( line[1], int.Parse( line[2] ) );
 		default:			Debug.LogError( "unknown script command: " + line[0] ); break;
 		}
 		return null;
@@ -219,5 +220,15 @@ public class AdvEngineMain : MonoBehaviour
 	IEnumerator WaitWhile( System.Func<bool> run )
 	{
 		while( run() ) yield return null;
+	}
+
+	/// <summary>
+	/// MAXモード(maxmode フラグ名 モード番号). 決めたレベル(1から, 見送りは0)をフラグに入れる.
+	/// </summary>
+	IEnumerator MaxMode( string flag, int modeId )
+	{
+		uiMaxMode.Create( modeId );
+		yield return WaitWhile( uiMaxMode.isRun );
+		dbSavedata.SetFlag( flag, uiMaxMode.GetResultLevel() );
 	}
 }

@@ -13,7 +13,7 @@ public class dbCore
 
 	public static void Initialize()
 	{
-		loadCount = 8;
+		loadCount = 9;
 		string dir = GameCore.getGameBase() + "/system/string/";
 		GameFs.LoadFile( ( bytes, objects ) => { strSystem = dbTable.ParseStrings( bytes ); loadCount--; }, dir + "system" );
 		GameFs.LoadFile( ( bytes, objects ) => { strMenu = dbTable.ParseStrings( bytes ); loadCount--; }, dir + "menu" );
@@ -23,6 +23,7 @@ public class dbCore
 		GameFs.LoadFile( ( bytes, objects ) => { dbArea.SetCharaData( dbTable.Parse( bytes ) ); loadCount--; }, GameCore.getGameBase() + "/system/areachara" );
 		GameFs.LoadFile( ( bytes, objects ) => { dbChara.SetHearData( dbTable.Parse( bytes ) ); loadCount--; }, GameCore.getGameBase() + "/system/hear" );
 		GameFs.LoadFile( ( bytes, objects ) => { dbSavedata.SetItemData( dbTable.Parse( bytes ) ); loadCount--; }, GameCore.getGameBase() + "/system/item" );
+		GameFs.LoadFile( ( bytes, objects ) => { dbMaxMode.SetData( dbTable.Parse( bytes ) ); loadCount--; }, GameCore.getGameBase() + "/system/maxmode" );
 	}
 
 	public static bool isInitialized()

@@ -62,6 +62,7 @@ public class dbSavedata
 		public bool advBgmCompelContinue;
 		public List<AreaChara> areaCharas = new List<AreaChara>();
 		public List<int> haveItems = new List<int>();	// 持っているアイテム(手に入れた順)
+		public List<int> tutorialFinish = new List<int>();	// 見終わったチュートリアル(dbTutorial.Type)
 	}
 
 	/// <summary>
@@ -294,6 +295,12 @@ public class dbSavedata
 	/// </summary>
 	public static string GetQuestHearNoTopicText()	{ return string.Empty; }
 	public static string GetQuestShowNoItemText()	{ return string.Empty; }
+
+	//-------------------------------------------------------------------------
+	// チュートリアル(dbTutorial)
+	//-------------------------------------------------------------------------
+	public static bool isTutorialFinish( int type )		{ return local.tutorialFinish.Contains( type ); }
+	public static void SetTutorialFinish( int type )	{ if( !isTutorialFinish( type ) ) local.tutorialFinish.Add( type ); }
 
 	//-------------------------------------------------------------------------
 	// プレイ時間

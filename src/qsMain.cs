@@ -35,4 +35,13 @@ public class qsMain : MonoBehaviour
 			GameScene.shiftWorld( 0.25f );
 		}
 	}
+
+	/// <summary>
+	/// 画面まわりの演出(ScreenAroundEffect)を止める/動かす. 無ければ何もしない.
+	/// </summary>
+	public static void PauseScreenAroundEffect( bool pause )
+	{
+		ScreenAroundEffect effect = FindObjectOfType<ScreenAroundEffect>();
+		if( effect != null ) effect.Pause( pause );
+	}
 }

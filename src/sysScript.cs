@@ -49,4 +49,12 @@ public class sysScript
 			if( wait != null ) yield return wait;
 		}
 	}
+
+	/// <summary>
+	/// MAXモードのチュートリアルのスクリプトを最後まで実行する(実行中のスクリプトはそのまま).
+	/// </summary>
+	public IEnumerator TutorialMaxModeCoroutine()
+	{
+		return new sysScript().Run( "tutorial/maxmode" );
+	}
 }

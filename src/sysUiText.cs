@@ -12,4 +12,12 @@ public class sysUiText : MonoBehaviour
 	{
 		return text.Replace( "<", "<\u200B" );
 	}
+
+	/// <summary>
+	/// 同じオブジェクトの Text に表示する.
+	/// </summary>
+	public void SetText( string text )
+	{
+		GetComponent<UnityEngine.UI.Text>().text = text;
+	}
 }

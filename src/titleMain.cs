@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using libBIN;
-using libXML;
 using DG.Tweening;
 
 public class titleMain : MonoBehaviour {

@@ -39,7 +39,7 @@ public class uiKeyConfig : MonoBehaviour
 
 	void Start()
 	{
-		list = GetComponentInChildren<uiKeyConfig_List>();
+		list = transform.Find( "List" ).GetComponent<uiKeyConfig_List>();
 	}
 
 	void Update()

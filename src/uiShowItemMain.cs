@@ -106,6 +106,7 @@ public class uiShowItemMain : MonoBehaviour
                 is_disp_arrow_ = true;
 
                 is_disp_page_ = true;
+                item_num_canvas_ = transform.parent.transform.FindDeep("ItemNum").GetComponent<CanvasGroup>();
             }
 
             is_disp_close_ = true;

@@ -284,7 +284,7 @@ namespace UnityEngine
 					else if (v is Array a)
 					{
 						Array na = (Array)a.Clone();
-						for (int i = 0; i < na.Length; i++)
+						for (int i = 0; a.Rank == 1 && i < na.Length; i++)
 							if (na.GetValue(i) is Object e && map.TryGetValue(e, out Object n)) na.SetValue(n, i);
 						f.SetValue(c, na);
 					}

@@ -7,13 +7,18 @@ namespace UnityEngine
 		Vector3[] vertices_ = new Vector3[0];
 		int[] triangles_ = new int[0];
 		Vector2[] uv_ = new Vector2[0];
+		Color[] colors_ = new Color[0];
 
 		// As in Unity, the arrays are copied in and out: later changes to the caller's array show
 		// only when it is set again.
 		public Vector3[] vertices { get { return (Vector3[])vertices_.Clone(); } set { vertices_ = (Vector3[])value.Clone(); } }
 		public int[] triangles { get { return (int[])triangles_.Clone(); } set { triangles_ = (int[])value.Clone(); } }
 		public Vector2[] uv { get { return (Vector2[])uv_.Clone(); } set { uv_ = (Vector2[])value.Clone(); } }
-		public void Clear() { vertices_ = new Vector3[0]; triangles_ = new int[0]; uv_ = new Vector2[0]; }
+		public Color[] colors { get { return (Color[])colors_.Clone(); } set { colors_ = (Color[])value.Clone(); } }
+		public void Clear() { vertices_ = new Vector3[0]; triangles_ = new int[0]; uv_ = new Vector2[0]; colors_ = new Color[0]; }
+		/// <summary>Nothing is lit or culled here, so normals and bounds are not kept.</summary>
+		public void RecalculateNormals() { }
+		public void RecalculateBounds() { }
 	}
 
 	public class MeshFilter : Component

@@ -58,5 +58,10 @@ namespace UnityEngine
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 		public int pixelWidth { get { return Screen.width; } }
 		public int pixelHeight { get { return Screen.height; } }
+		/// <summary>The first enabled camera tagged "MainCamera" (null when there is none).</summary>
+		public static Camera main
+		{
+			get { foreach (Camera c in Object.FindObjectsOfType<Camera>()) if (c.enabled && c.tag == "MainCamera") return c; return null; }
+		}
 	}
 }

@@ -37,7 +37,10 @@ namespace UnityEngine
 
 	public class Font : Object { }
 
-	public class Canvas : Behaviour { }
+	public class Canvas : Behaviour
+	{
+		public Camera worldCamera { get; set; }
+	}
 
 	public class SpriteRenderer : Renderer
 	{

@@ -9,7 +9,7 @@ using Xunit;
 public class BootTests
 {
 	readonly GameFixture fx;
-	public BootTests(GameFixture fx) { this.fx = fx; }
+	public BootTests(GameFixture fx) { this.fx = fx; GameFixture.Quiet(); }
 
 	string SystemSave { get { return Path.Combine(fx.DataPath, "save", "system.dat"); } }
 

@@ -22,7 +22,7 @@ public class RequestUser : MonoBehaviour
 [Collection("Game")]
 public class ComponentTests
 {
-	public ComponentTests(GameFixture fx) { }
+	public ComponentTests(GameFixture fx) { GameFixture.Quiet(); }
 
 	[Fact]
 	public void CoroutineRequestsRunOneAtATimeInRequestOrder()

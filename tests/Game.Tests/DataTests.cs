@@ -16,7 +16,7 @@ public class SaveSample
 public class DataTests
 {
 	readonly GameFixture fx;
-	public DataTests(GameFixture fx) { this.fx = fx; }
+	public DataTests(GameFixture fx) { this.fx = fx; GameFixture.Quiet(); }
 
 	static SaveSample Sample() { return new SaveSample { Chapter = 3, Title = "第三章", Flags = new[] { 1, 0, 7 } }; }
 

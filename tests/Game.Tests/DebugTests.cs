@@ -7,7 +7,7 @@ using Xunit;
 [Collection("Game")]
 public class DebugTests
 {
-	public DebugTests(GameFixture fx) { }
+	public DebugTests(GameFixture fx) { GameFixture.Quiet(); }
 
 	static string Text(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
 

@@ -8,7 +8,7 @@ using Xunit;
 [Collection("Game")]
 public class EffectTests
 {
-	public EffectTests(GameFixture fx) { }
+	public EffectTests(GameFixture fx) { GameFixture.Quiet(); }
 
 	static void Near(Vector3 expected, Vector3 actual) { Assert.True(expected == actual, expected + " != " + actual); }
 

@@ -3,7 +3,7 @@ using Xunit;
 [Collection("Game")]
 public class GameCoreTests
 {
-	public GameCoreTests(GameFixture fx) { }
+	public GameCoreTests(GameFixture fx) { GameFixture.Quiet(); }
 
 	[Fact]
 	public void VoicePathsAreLookedUpThroughTheBoundSoundBundles()

@@ -32,6 +32,9 @@ public class GameFixture : IDisposable
 	public readonly string FirstPrompt;
 	/// <summary>The scene the boot ended on.</summary>
 	public readonly string SceneAfterBoot;
+	/// <summary>The title's first visit: its logos showed, and Enter pressed twice a second skipped them in this many frames.</summary>
+	public readonly bool TitleLogoShown;
+	public readonly int TitleFramesToSkipLogos;
 
 	public GameFixture()
 	{
@@ -57,6 +60,19 @@ public class GameFixture : IDisposable
 		RunUntilLogged("LoadScene title");
 		Run(30);
 		SceneAfterBoot = SceneManager.GetActiveScene().name;
+		RunUntil(() => GameObject.Find("title/Logo/Image")?.GetComponent<UnityEngine.UI.Image>().color.a > 0f);
+		TitleLogoShown = true;
+		while (!GUI.Labels.Contains("ver 1.0.0"))
+		{
+			Assert.True(TitleFramesToSkipLogos < 1200, "the logos never ended");
+			if (TitleFramesToSkipLogos % 30 == 0) Press(KeyCode.Return);
+			Run(1);
+			TitleFramesToSkipLogos++;
+		}
+		// the tests start from a scene of their own with nothing in it, so no screen takes their keys
+		SceneManager.Register("empty", () => { });
+		SceneManager.LoadScene("empty");
+		Run(2);
 	}
 
 	static string Text(Transform parent, string name) { return parent.Find(name).GetComponent<UnityEngine.UI.Text>().text; }
@@ -92,6 +108,13 @@ public class GameFixture : IDisposable
 
 	// ---- driving the engine ----
 	public static void Run(int frames) { for (int i = 0; i < frames; i++) Engine.Frame(); }
+
+	/// <summary>Each test starts in the empty scene, so no screen left by another test takes its keys.</summary>
+	public static void Quiet()
+	{
+		SceneManager.LoadScene("empty");
+		Run(2);
+	}
 
 	/// <summary>
 	/// Runs frames until the condition holds; fails past the frame limit. Each frame gives a

@@ -5,7 +5,7 @@ using Xunit;
 [Collection("Game")]
 public class InputTests
 {
-	public InputTests(GameFixture fx) { }
+	public InputTests(GameFixture fx) { GameFixture.Quiet(); }
 
 	[Fact]
 	public void DefaultKeymapDrivesTriggerAndRepeatTiming()

@@ -8,7 +8,7 @@ using Xunit;
 public class InstallTests
 {
 	readonly GameFixture fx;
-	public InstallTests(GameFixture fx) { this.fx = fx; }
+	public InstallTests(GameFixture fx) { this.fx = fx; GameFixture.Quiet(); }
 
 	static byte[] Decode(string file) { return File.ReadAllBytes(file).Select(b => (byte)(b ^ 0x39)).ToArray(); }
 

@@ -4,7 +4,7 @@ using Xunit;
 [Collection("Game")]
 public class ResourceTests
 {
-	public ResourceTests(GameFixture fx) { }
+	public ResourceTests(GameFixture fx) { GameFixture.Quiet(); }
 
 	[Fact]
 	public void LoadGivesThePackedAssetForAKnownPathInAnyCaseAndNullOtherwise()

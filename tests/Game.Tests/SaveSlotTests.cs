@@ -8,7 +8,7 @@ using Xunit;
 public class SaveSlotTests
 {
 	readonly GameFixture fx;
-	public SaveSlotTests(GameFixture fx) { this.fx = fx; }
+	public SaveSlotTests(GameFixture fx) { this.fx = fx; GameFixture.Quiet(); }
 
 	string Slot(int n) { return Path.Combine(fx.DataPath, "save", "slot" + n.ToString("D2") + ".dat"); }
 

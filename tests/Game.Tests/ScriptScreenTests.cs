@@ -9,7 +9,7 @@ using Xunit;
 [Collection("Game")]
 public class ScriptScreenTests
 {
-	public ScriptScreenTests(GameFixture fx) { }
+	public ScriptScreenTests(GameFixture fx) { GameFixture.Quiet(); }
 
 	static Text Message { get { return GameObject.Find("AdvEngine/UI/Root/MessageWindow/txtMessage")?.GetComponent<Text>(); } }
 
@@ -49,7 +49,7 @@ public class ScriptScreenTests
 		AdvEngineMain.StartScript("sample/select");
 		GameFixture.RunUntil(() => Message != null && Message.text == "どこへ行こう？");
 		GameFixture.Press(KeyCode.Return);
-		GameFixture.RunUntil(() => GameObject.Find("AdvEngine/UI/Root/SelectWindow/Items")?.transform.childCount == 3);
+		GameFixture.RunUntil(() => GameFixture.Find<uiAdvSelect>()?.isRun() == true);
 		GameFixture.Run(30);
 		Assert.Equal(new[] { "松江城", "宍道湖", "塩見縄手" }, Rows("AdvEngine/UI/Root/SelectWindow/Items"));
 		Finish(KeyCode.DownArrow, KeyCode.Return);
@@ -61,12 +61,12 @@ public class ScriptScreenTests
 	public void TalkListsTheTopicsRunsThePickedOnesScriptAndShowsTheNoTopicText()
 	{
 		const string list = "uiTalkWindow/BaseImage/Items";
-		Start("sample/talk", () => GameObject.Find(list + "/TalkItem1") != null);
+		Start("sample/talk", () => GameObject.Find(list)?.transform.childCount == 3);
 		Assert.Equal(new[] { "松江城のこと", "新しい生活のこと" }, Rows(list));
 		Assert.Equal(new[] { "新しい生活にはもう慣れた？" }, Finish(KeyCode.DownArrow, KeyCode.Return));
 		Assert.Null(GameObject.Find("uiTalkWindow"));
 
-		Start("sample/talk", () => GameObject.Find(list + "/TalkItem1") != null);
+		Start("sample/talk", () => GameObject.Find(list)?.transform.childCount == 3);
 		Assert.Empty(Finish(KeyCode.Escape));
 		Assert.True(uiTalk.IsCancel());
 
@@ -81,36 +81,33 @@ public class ScriptScreenTests
 	public void ShowItemPagesTheOwnedItemsAndRunsThePickedOnesScript()
 	{
 		dbSavedata.SetGameStartParameter();
-		Text name = null;
-		Start("sample/show_items", () => GameObject.Find("ShowItem/ShowItemMain") != null && (name = TextOf("ShowItem", "NameText")).text.Length > 0);
+		uiItemPart part = null;
+		Start("sample/show_items", () => (part = GameFixture.Find<uiItemPart>()) != null && part.item_nameText.text.Length > 0);
 		Func<string> page = () =>
 		{
-			var icon = GameObject.Find("ShowItem").FindDeep("IconImage").GetComponent<Image>();
-			var size = ((RectTransform)GameObject.Find("ShowItem").FindDeep("ItemIcon").transform).sizeDelta;
-			return string.Join(" ", TextOf("ShowItem", "itemtext_num").text, name.text, TextOf("ShowItem", "MemoText").text, icon.sprite.texture.name, size.x + "x" + size.y);
+			var size = ((RectTransform)part.transform.Find("ItemIcon")).sizeDelta;
+			return string.Join(" ", TextOf("ShowItem", "itemtext_num").text, part.item_nameText.text, part.item_memoText.text, part.item_iconImage.sprite.texture.name, size.x + "x" + size.y);
 		};
 		Assert.Equal("01/03 古い鍵 松江城の近くで拾った鍵。\n錆びついている。 item_01 360x180", page());
 		GameFixture.Press(KeyCode.RightArrow);
-		GameFixture.RunUntil(() => name.text == "お守り");
+		GameFixture.RunUntil(() => part.item_nameText.text == "お守り");
 		Assert.Equal("02/03 お守り 出雲大社のお守り。 item_02 180x360", page());
 		// Left from the first page goes round to the last
 		GameFixture.Press(KeyCode.LeftArrow);
-		GameFixture.RunUntil(() => name.text == "古い鍵");
-		GameFixture.Run(15);
+		GameFixture.RunUntil(() => part.item_nameText.text == "古い鍵");
 		GameFixture.Press(KeyCode.LeftArrow);
-		GameFixture.RunUntil(() => name.text == "地図");
+		GameFixture.RunUntil(() => part.item_nameText.text == "地図");
 		Assert.Equal("03/03 地図 松江の古い地図。 item_03 360x360", page());
-		GameFixture.Run(15);
 		Assert.Equal(new[] { "ずいぶん古い地図だね。" }, Finish(KeyCode.Return));
 		Assert.Equal(3, uiShowItem.GetItemId());
 
-		Start("sample/show", () => GameObject.Find("ShowItem/ShowItemMain") != null);
+		Start("sample/show", () => GameFixture.Find<uiItemPart>() != null);
 		Assert.Empty(Finish(KeyCode.Escape));
 		Assert.True(uiShowItem.IsCancel());
 
-		// with no items: the notice (the page counter then shows "01/00"), closed by Back
+		// with no items: the notice, closed by Back
 		dbSavedata.SetGameStartParameter();
-		var log = GameFixture.LogDuring(() => Start("sample/show", () => GameObject.Find("ShowItem/ShowItemMain") != null));
+		var log = GameFixture.LogDuring(() => Start("sample/show", () => GameObject.Find("ShowItem") != null));
 		Assert.DoesNotContain(log, l => l.Contains("Exception"));
 		Assert.Equal(dbCore.GetStrMenu(19), TextOf("ShowItem", "NoItems").text);
 		Assert.Empty(Finish(KeyCode.Escape));
@@ -120,21 +117,21 @@ public class ScriptScreenTests
 	[Fact]
 	public void AMoviePlaysWithItsSubtitlesAndEnterAsksWhetherToSkipIt()
 	{
-		Text sub = null;
-		var log = GameFixture.LogDuring(() => Start("sample/movie", () => uiMovie.GetCurrentTimeMs() > 0 && (sub = TextOf("uiMovie", "subTitle_00")) != null));
+		var log = GameFixture.LogDuring(() => { AdvEngineMain.StartScript("sample/movie"); GameFixture.RunUntil(() => uiMovie.GetCurrentTimeMs() > 0); });
 		Assert.Contains("VideoPlayer.Play op.mp4", log);
-		float start = Time.time;
+		float start = Time.time - uiMovie.GetCurrentTimeMs() / 1000f;
+		Text sub = TextOf("uiMovie", "subTitle_00");
 		GameFixture.RunUntil(() => sub.text.Length > 0);
 		Assert.Equal("この街には、古い言い伝えがある。", sub.text);
-		Assert.InRange(uiMovie.GetCurrentTimeMs(), 500, 600);
+		Assert.InRange(uiMovie.GetCurrentTimeMs(), 500, 540);
 		GameFixture.RunUntil(() => sub.text == "神々が集う国、出雲。");
-		Assert.InRange(uiMovie.GetCurrentTimeMs(), 2000, 2100);
+		Assert.InRange(uiMovie.GetCurrentTimeMs(), 2000, 2040);
 		Finish();
-		Assert.InRange(Time.time - start, 3.4f, 3.8f);
+		Assert.InRange(Time.time - start, 4f, 4.1f);
 		Assert.Null(GameObject.Find("uiMovie"));
 
-		// Enter pauses and asks; No goes on, Yes stops it
-		Start("sample/movie", () => uiMovie.GetCurrentTimeMs() > 1000);
+		// Enter pauses it and asks; No goes on, Yes stops it
+		Start("sample/movie", () => uiMovie.GetCurrentTimeMs() > 0);
 		GameFixture.Press(KeyCode.Return);
 		GameFixture.RunUntil(() => GameFixture.Find<uiYesNo>() != null);
 		int at = uiMovie.GetCurrentTimeMs();
@@ -146,11 +143,12 @@ public class ScriptScreenTests
 		GameFixture.Press(KeyCode.Return);
 		GameFixture.Run(30);
 		Assert.False(uiMovie.isPause());
-		Assert.InRange(uiMovie.GetCurrentTimeMs(), at + 400, at + 600);
+		Assert.InRange(uiMovie.GetCurrentTimeMs(), at + 500, at + 550);
 		GameFixture.Press(KeyCode.Return);
 		GameFixture.RunUntil(() => GameFixture.Find<uiYesNo>() != null);
+		at = uiMovie.GetCurrentTimeMs();
 		Finish(KeyCode.Return);
-		Assert.True(Time.time - start < 7f, "the skipped movie played to its end");
+		Assert.True(at < 2000, "played past " + at);
 		Assert.Null(GameObject.Find("uiMovie"));
 	}
 
@@ -158,12 +156,13 @@ public class ScriptScreenTests
 	public void GameOverStopsTheMusicFadesOutAndLoadsTheTitle()
 	{
 		GameSound.PlayPartBgm(19);
+		GameScene.ScreenFadeEnd(0f);
 		AudioSource bgm = GameObject.Find("sysSound/Bgm0").GetComponent<AudioSource>();
 		GameFixture.Run(2);
 		Assert.True(bgm.isPlaying);
 		AdvEngineMain.StartScript("sample/gameover");
-		GameFixture.Run(10);
-		Assert.False(bgm.isPlaying);
+		GameFixture.RunUntil(() => !bgm.isPlaying);
+		Assert.True(GameFixture.Find<GameScene>().transform.Find("Fade").GetComponent<CanvasGroup>().alpha < 0.1f);
 		GameFixture.RunUntilLogged("LoadScene title");
 		Assert.Equal("title", SceneManager.GetActiveScene().name);
 		Assert.Equal(1f, GameFixture.Find<GameScene>().transform.Find("Fade").GetComponent<CanvasGroup>().alpha);

@@ -8,7 +8,7 @@ using Xunit;
 [Collection("Game")]
 public class WorldTests
 {
-	public WorldTests(GameFixture fx) { }
+	public WorldTests(GameFixture fx) { GameFixture.Quiet(); }
 
 	static wlMain World { get { return GameFixture.Find<wlMain>(); } }
 	static Text Message { get { return GameObject.Find("AdvEngine/UI/Root/MessageWindow/txtMessage")?.GetComponent<Text>(); } }

@@ -1,0 +1,146 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The title: logos, press-any-key, the menu and what each command opens.</summary>
+[Collection("Game")]
+public class TitleTests
+{
+	readonly GameFixture fx;
+	public TitleTests(GameFixture fx) { this.fx = fx; GameFixture.Quiet(); }
+
+
+	static Transform Title { get { return GameFixture.Find<titleMain>().transform; } }
+	static titleCmd Cmd(string name) { return Title.Find(name).GetComponent<titleCmd>(); }
+	static bool Selected(string name) { return Title.Find(name).localScale.x > 1.05f; }
+
+	/// <summary>A later visit to the title (no logos), then any key: the menu.</summary>
+	static void Menu()
+	{
+		SceneManager.LoadScene("title");
+		GameFixture.RunUntil(() => GameFixture.Find<titleMain>() != null && GUI.Labels.Contains("ver 1.0.0"));
+		GameFixture.Run(240);
+		Assert.False(Title.Find("Logo").gameObject.activeSelf);
+		GameFixture.Press(KeyCode.Return);
+		GameFixture.Run(240);
+	}
+
+	[Fact]
+	public void LogosPlayOnTheFirstVisitOnlyAndBackOnPressAnyKeyAsksToQuit()
+	{
+		// the boot's first visit showed the logos, and Enter cut them short
+		Assert.True(fx.TitleLogoShown);
+		Assert.InRange(fx.TitleFramesToSkipLogos, 1, 300);
+		SceneManager.LoadScene("title");
+		GameFixture.RunUntil(() => GameFixture.Find<titleMain>() != null && GUI.Labels.Contains("ver 1.0.0"));
+		Assert.False(Title.Find("Logo").gameObject.activeSelf);
+		GameFixture.Run(240);
+		GameFixture.Press(KeyCode.Escape);
+		GameFixture.RunUntil(() => GameFixture.Find<uiYesNo>() != null);
+		Assert.Equal(dbCore.GetStrSystem(11), GameFixture.Find<uiYesNo>().txtMessage.text);
+		var log = GameFixture.LogDuring(() => GameFixture.Press(KeyCode.Return));
+		Assert.Contains("Application.Quit", log);
+	}
+
+	[Fact]
+	public void TheMenuStartsOnLoadWhenASaveExistsAndUpDownSkipTheClosedGallery()
+	{
+		uiSaveLoad.CheckSave();
+		GameFixture.RunUntil(() => !uiSaveLoad.isRun());
+		Menu();
+		Assert.True(Selected(uiSaveLoad.isExistGame() ? "cmd_load" : "cmd_start"));
+		GameFixture.Press(KeyCode.UpArrow);
+		GameFixture.Run(20);
+		Assert.True(Selected("cmd_start"));
+		GameFixture.Press(KeyCode.DownArrow);
+		GameFixture.Press(KeyCode.DownArrow);
+		GameFixture.Run(20);
+		Assert.True(Selected(dbSavedata.isGalleryOpen() ? "cmd_gallery" : "cmd_option"));
+		// the download command can't be selected
+		GameFixture.Press(KeyCode.DownArrow);
+		GameFixture.Press(KeyCode.DownArrow);
+		GameFixture.Run(20);
+		Assert.False(Selected("cmd_dl"));
+
+		var log = GameFixture.LogDuring(() => GameFixture.Find<titleMain>().OnClickBanner());
+		Assert.Contains("Application.OpenURL http://www.studio.example/r-letter", log);
+	}
+
+	[Fact]
+	public void StartBeginsANewGameAtTheWorldMapWithTheFirstScript()
+	{
+		dbSavedata.SetFlag("chapter1_start", 1);
+		Menu();
+		while (!Selected("cmd_start")) GameFixture.Press(KeyCode.UpArrow);
+		GameFixture.Press(KeyCode.Return);
+		GameFixture.RunUntil(() => AdvEngineMain.isScriptRun());
+		Assert.Equal("world", SceneManager.GetActiveScene().name);
+		Assert.Equal(0, dbSavedata.GetFlag("chapter1_start"));
+		while (AdvEngineMain.isScriptRun()) GameFixture.Press(KeyCode.Return);
+	}
+
+	[Fact]
+	public void LoadOpensTheSlotsAndBackReturnsToTheMenu()
+	{
+		Menu();
+		while (!Selected("cmd_load")) GameFixture.Press(KeyCode.DownArrow);
+		GameFixture.Press(KeyCode.Return);
+		GameFixture.RunUntil(() => GameFixture.Find<uiSaveLoadDefUI>() != null);
+		GameFixture.Run(10);
+		GameFixture.Press(KeyCode.Escape);
+		GameFixture.RunUntil(() => !uiSaveLoad.isRun());
+		GameFixture.Run(10);
+		Assert.True(Selected("cmd_load"));
+		Assert.Equal("title", SceneManager.GetActiveScene().name);
+	}
+
+	[Fact]
+	public void TheGalleryListsItsScenariosWithACounterAndBackCloses()
+	{
+		dbSavedata.SetGalleryOpen(true);
+		Menu();
+		while (!Selected("cmd_gallery")) GameFixture.Press(KeyCode.DownArrow);
+		GameFixture.Press(KeyCode.Return);
+		GameFixture.RunUntil(() => uiGallery.isRun() && GameFixture.Find<uiGallery_ScenarioItem>() != null);
+		GameFixture.Run(10);
+		Transform scenario = GameObject.Find("uiGallery/Scenario").transform;
+		Assert.Equal(new[] { "プロローグ　松江へ", "第一章　城下の噂", "第二章　出雲の浜" }, scenario.GetComponentsInChildren<uiGallery_ScenarioItem>().Select(i => i.txtText.text).ToArray());
+		GameFixture.Press(KeyCode.DownArrow);
+		Assert.Equal("2", scenario.Find("Counter/Left").GetComponent<Text>().text);
+		Assert.Equal("3", scenario.Find("Counter/Right").GetComponent<Text>().text);
+		GameFixture.Press(KeyCode.Escape);
+		GameFixture.RunUntil(() => !uiGallery.isRun());
+		GameFixture.Run(10);
+		Assert.True(Selected("cmd_gallery"));
+		dbSavedata.SetGalleryOpen(false);
+	}
+
+	[Fact]
+	public void OptionRebindsAKeyAndTheSystemSaveKeepsIt()
+	{
+		Menu();
+		while (!Selected("cmd_option")) GameFixture.Press(KeyCode.DownArrow);
+		GameFixture.Press(KeyCode.Return);
+		GameFixture.RunUntil(() => GameFixture.Find<uiKeyConfig_ListItem>()?.txtKey.text == "UpArrow");
+		var rows = GameObject.Find("uiKeyConfig").GetComponentsInChildren<uiKeyConfig_ListItem>();
+		Assert.Equal(new[] { "上", "UpArrow" }, new[] { rows[0].txtName.text, rows[0].txtKey.text });
+		Assert.Equal(new[] { "決定", "Return" }, new[] { rows[4].txtName.text, rows[4].txtKey.text });
+		GameFixture.Press(KeyCode.Return);
+		GameFixture.Press(KeyCode.W);
+		GameFixture.Run(5);
+		Assert.Equal("W", rows[0].txtKey.text);
+		GameFixture.Press(KeyCode.Escape);
+		GameFixture.RunUntil(() => !uiKeyConfig.isRun());
+
+		GameKey.setDefaultKeyboard();
+		uiSaveLoad.SystemLoad();
+		GameFixture.RunUntil(() => !uiSaveLoad.isRun());
+		Assert.Equal(KeyCode.W, sysInput.GetKeymapKbd(GameKey.Up));
+		GameKey.setDefaultKeyboard();
+		uiSaveLoad.SystemSave();
+		GameFixture.RunUntil(() => !uiSaveLoad.isRun());
+	}
+}
