@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
+using System.Linq;
 using System.Text.RegularExpressions;
 
 /// <summary>
@@ -104,6 +105,7 @@ public class AdvEngineMain : MonoBehaviour
 		case "area":		dbSavedata.WorldOpenArea( int.Parse( line[1] ) ); break;
 		case "time":		dbSavedata.SetNowTimeZone( (dbSavedata.TimeZone)System.Enum.Parse( typeof(dbSavedata.TimeZone), line[1] ) ); break;
 		case "gallery":		dbSavedata.SetGalleryOpen( true ); break;
+		case "if":			return dbSavedata.GetFlag( line[1] ) == int.Parse( line[2] ) ? Execute( line.Skip( 3 ).ToArray() ) : null;
 		case "select":		return mine.Select( line );
 		case "talk":		return mine.Talk( int.Parse( line[1] ) );
 		case "item":		dbSavedata.AddHaveItem( int.Parse( line[1] ) ); break;

@@ -2,7 +2,8 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// クエスト(エリア)画面. 共通システムを待ってフェードインし、キャンセルでワールドマップに戻る.
+/// クエスト(エリア)画面. 共通システムを待ってフェードインし、エリアのスクリプト(quest/エリアID)があれば始め、
+/// キャンセルでワールドマップに戻る.
 /// </summary>
 public class qsMain : MonoBehaviour
 {
@@ -23,6 +24,13 @@ public class qsMain : MonoBehaviour
 		while( !GameCommon.isInitialized() ) yield return null;
 		GameScene.ScreenFadeEnd( 0.5f );
 		GameScene.PartShiftEnd();
+
+		// エリアのスクリプトがあれば始める
+		string script = "quest/" + dbSavedata.GetSaveAreaID();
+		if( GameResources.CheckPath( GameCore.CreateScriptPath( script ) ) )
+		{
+			AdvEngineMain.StartScript( script );
+		}
 		ready = true;
 	}
 

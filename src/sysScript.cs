@@ -4,7 +4,10 @@ using System.Collections.Generic;
 
 /// <summary>
 /// ADVスクリプト. content の game/ja/script/&lt;パス&gt; を読み込み、1行ずつ AdvEngineMain に実行させる.
-/// 1行はタブ区切りで、先頭がコマンド(msg, flag, progress, area, time).
+/// 1行はタブ区切りで、先頭がコマンド:
+///   msg 話者 ボイス 本文 / flag 名前 値 / if 名前 値 コマンド... (フラグが値のときだけ実行) /
+///   progress 進行度 / area エリアID / time 時間帯 / gallery / item アイテムID /
+///   select フラグ 選択肢... / talk キャラID / show / movie 名前 / gameover / maxmode フラグ モード
 /// </summary>
 public class sysScript
 {

@@ -66,7 +66,8 @@ public class GameFixture : IDisposable
 		{
 			Assert.True(TitleFramesToSkipLogos < 1200, "the logos never ended");
 			if (TitleFramesToSkipLogos % 30 == 0) Press(KeyCode.Return);
-			Run(1);
+			Engine.Frame();
+			Thread.Sleep(1);
 			TitleFramesToSkipLogos++;
 		}
 		// the tests start from a scene of their own with nothing in it, so no screen takes their keys

@@ -52,7 +52,10 @@ public class ScriptScreenTests
 		GameFixture.RunUntil(() => GameFixture.Find<uiAdvSelect>()?.isRun() == true);
 		GameFixture.Run(30);
 		Assert.Equal(new[] { "松江城", "宍道湖", "塩見縄手" }, Rows("AdvEngine/UI/Root/SelectWindow/Items"));
-		Finish(KeyCode.DownArrow, KeyCode.Return);
+		// the script sees 2: only its line for 2 runs
+		string[] seen = Finish(KeyCode.DownArrow, KeyCode.Return);
+		Assert.Equal("宍道湖へ行こう。", seen.Last());
+		Assert.DoesNotContain("松江城へ行こう。", seen);
 		Assert.Equal(2, dbSavedata.GetFlag("sample_where"));
 		Assert.Null(GameObject.Find("AdvEngine/UI/Root/SelectWindow"));
 	}

@@ -31,9 +31,9 @@ public class TitleTests
 	[Fact]
 	public void LogosPlayOnTheFirstVisitOnlyAndBackOnPressAnyKeyAsksToQuit()
 	{
-		// the boot's first visit showed the logos, and Enter cut them short
+		// the boot's first visit showed the logos, and Enter cut them short (unskipped they take ~900 frames)
 		Assert.True(fx.TitleLogoShown);
-		Assert.InRange(fx.TitleFramesToSkipLogos, 1, 300);
+		Assert.InRange(fx.TitleFramesToSkipLogos, 1, 600);
 		SceneManager.LoadScene("title");
 		GameFixture.RunUntil(() => GameFixture.Find<titleMain>() != null && GUI.Labels.Contains("ver 1.0.0"));
 		Assert.False(Title.Find("Logo").gameObject.activeSelf);
@@ -104,8 +104,7 @@ public class TitleTests
 		Menu();
 		while (!Selected("cmd_gallery")) GameFixture.Press(KeyCode.DownArrow);
 		GameFixture.Press(KeyCode.Return);
-		GameFixture.RunUntil(() => uiGallery.isRun() && GameFixture.Find<uiGallery_ScenarioItem>() != null);
-		GameFixture.Run(10);
+		GameFixture.RunUntil(() => uiGallery.isRun() && Object.FindObjectsOfType<uiGallery_ScenarioItem>().Length == 3);
 		Transform scenario = GameObject.Find("uiGallery/Scenario").transform;
 		Assert.Equal(new[] { "プロローグ　松江へ", "第一章　城下の噂", "第二章　出雲の浜" }, scenario.GetComponentsInChildren<uiGallery_ScenarioItem>().Select(i => i.txtText.text).ToArray());
 		GameFixture.Press(KeyCode.DownArrow);

@@ -132,6 +132,31 @@ public class WorldTests
 	}
 
 	[Fact]
+	public void AnAreasQuestRunsItsScriptAndBackReturnsToTheMap()
+	{
+		NewGameOnTheMap();
+		Enter();
+		GameFixture.Press(KeyCode.UpArrow);
+		GameFixture.Press(KeyCode.UpArrow);
+		GameFixture.Press(KeyCode.Return);
+		GameFixture.RunUntil(() => SceneManager.GetActiveScene().name == "quest" && Message != null && Message.text == "塩見縄手へようこそ。");
+		GameFixture.Press(KeyCode.Return);
+		GameFixture.RunUntil(() => GameFixture.Find<uiAdvSelect>()?.isRun() == true);
+		GameFixture.Run(30);
+		GameFixture.Press(KeyCode.Return);
+		// the topics of character 2 list (the row template and one topic)
+		GameFixture.RunUntil(() => GameObject.Find("uiTalkWindow/BaseImage/Items")?.transform.childCount == 2);
+		GameFixture.Run(30);
+		GameFixture.Press(KeyCode.Escape);
+		GameFixture.RunUntil(() => Message.text == "また来てね。");
+		GameFixture.Press(KeyCode.Return);
+		GameFixture.RunUntil(() => !AdvEngineMain.isScriptRun());
+		Assert.Equal(1, dbSavedata.GetFlag("quest6_what"));
+		GameFixture.Press(KeyCode.Escape);
+		GameFixture.RunUntil(() => World != null && World.lv_state == 3);
+	}
+
+	[Fact]
 	public void TheBacklogKeyOpensTheLogOnTheNewestLineAndAVoicedLineReplays()
 	{
 		AdvBacklog.ClearLog();
