@@ -96,6 +96,7 @@ public static class Host
 			{
 				if (g is Text t) parts.Add("text=\"" + t.text.Replace("\n", "\\n") + "\"");
 				else if (g is RawImage r) parts.Add("texture=" + (r.texture != null ? r.texture.name : "none"));
+				else if (g is Image im) parts.Add("sprite=" + (im.sprite != null ? im.sprite.name : "none"));
 				else parts.Add(g.GetType().Name);
 				parts.Add("alpha=" + Alpha(g).ToString("0.##"));
 			}

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// クエスト(エリア)画面. 共通システムを待ってフェードインし、エリアのスクリプト(quest/エリアID)があれば始め、
+/// クエスト(エリア)画面. 共通システムを待ってフェードインし、エリア名の帯を出し、エリアのスクリプト(quest/エリアID)があれば始め、
 /// キャンセルでワールドマップに戻る.
 /// </summary>
 public class qsMain : MonoBehaviour
@@ -24,6 +24,11 @@ public class qsMain : MonoBehaviour
 		while( !GameCommon.isInitialized() ) yield return null;
 		GameScene.ScreenFadeEnd( 0.5f );
 		GameScene.PartShiftEnd();
+
+		// エリア名の帯(帯の Start の後で)
+		yield return null;
+		qsPlaceName placeName = FindObjectOfType<qsPlaceName>();
+		if( placeName != null ) placeName.Open( dbArea.GetName( dbSavedata.GetSaveAreaID() ) );
 
 		// エリアのスクリプトがあれば始める
 		string script = "quest/" + dbSavedata.GetSaveAreaID();

@@ -84,7 +84,7 @@ public class InstallTests
 			// the download screen's mark turns -180 degrees a second: main shows from the 2nd frame: 60 frames -> 180
 			host.Send("wait 60", "screen");
 			host.WaitFor("Install/main/imgLoading: rot=180");
-			host.WaitFor("Install/error: Image alpha=1", "wait 5\nscreen");
+			host.WaitFor("Install/error: sprite=none alpha=1", "wait 5\nscreen");
 			using (new ContentServer(fx.PackDir, port))
 			{
 				host.Send("click");

@@ -142,19 +142,20 @@ public class MaxModeTests
 		Assert.True(GameObject.Find("ScreenAroundEffect/LineTop").GetComponent<sysUvScroll>().AddU > 0f);
 		Assert.True(Smoke.isPlaying);
 
+		// the quest opens the banner with the area's name; it has slid in from -130
 		var place = GameFixture.Find<qsPlaceName>();
 		var group = place.GetComponent<CanvasGroup>();
-		Assert.Equal(0f, group.alpha);
-		Assert.Equal(-130f, place.transform.localPosition.x);
-		place.Open("｜松江《まつえ》城");
-		Assert.Equal("松江城", place.transform.Find("UiText").GetComponent<Text>().text);
-		GameFixture.Run(45);
+		GameFixture.RunUntil(() => group.alpha == 1f);
+		Assert.Equal(dbArea.GetName(dbSavedata.GetSaveAreaID()), place.transform.Find("UiText").GetComponent<Text>().text);
 		Assert.Equal(0f, place.transform.localPosition.x, 3);
-		Assert.Equal(1f, group.alpha, 3);
 		place.Close();
 		GameFixture.Run(30);
 		Assert.False(place.gameObject.activeSelf);
 		Assert.Equal(-130f, place.transform.localPosition.x, 3);
 		Assert.Equal(0f, group.alpha, 3);
+		place.Open("｜松江《まつえ》城");
+		Assert.Equal("松江城", place.transform.Find("UiText").GetComponent<Text>().text);
+		GameFixture.Run(45);
+		Assert.Equal(1f, group.alpha, 3);
 	}
 }
