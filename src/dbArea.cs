@@ -14,13 +14,15 @@ public class dbArea
 		public string name;
 		public string sortKey;
 		public bool open;	// ゲーム開始時から開いている
+		public string noTopic;	// 聞けることがないときの文言(無ければ空)
+		public string noItem;	// 見せるアイテムがないときの文言(無ければ空)
 	}
 
 	private static List<Area> areas = new List<Area>();
 	private static List<dbSavedata.AreaChara> areaCharas = new List<dbSavedata.AreaChara>();
 
 	/// <summary>
-	/// locator, areaID, name, sortKey, open(1/0)
+	/// locator, areaID, name, sortKey, open(1/0) [, no-topic text, no-item text]
 	/// </summary>
 	public static void SetData( List<string[]> rows )
 	{
@@ -33,6 +35,8 @@ public class dbArea
 				name = cols[2],
 				sortKey = cols[3],
 				open = cols[4] == "1",
+				noTopic = cols.Length > 5 ? cols[5] : string.Empty,
+				noItem = cols.Length > 6 ? cols[6] : string.Empty,
 			} );
 		}
 	}
@@ -69,6 +73,18 @@ public class dbArea
 	{
 		Area area = Find( areaID );
 		return area != null ? area.name : string.Empty;
+	}
+
+	public static string GetNoTopicText( int areaID )
+	{
+		Area area = Find( areaID );
+		return area != null ? area.noTopic : string.Empty;
+	}
+
+	public static string GetNoItemText( int areaID )
+	{
+		Area area = Find( areaID );
+		return area != null ? area.noItem : string.Empty;
 	}
 
 	public static string GetSortKey( int areaID )

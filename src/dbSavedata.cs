@@ -291,10 +291,10 @@ public class dbSavedata
 	public static string EnumHaveItemGetImagePath( int index )	{ return GameCore.CreateShowItemPartsPath( itemTable[ local.haveItems[ index ] ][3] ); }
 
 	/// <summary>
-	/// クエスト固有の「聞けることがない」「見せるアイテムがない」文言. 無い(空)ときは画面が共通の文言を出す.
+	/// 今いるエリアの「聞けることがない」「見せるアイテムがない」文言. 無い(空)ときは画面が共通の文言を出す.
 	/// </summary>
-	public static string GetQuestHearNoTopicText()	{ return string.Empty; }
-	public static string GetQuestShowNoItemText()	{ return string.Empty; }
+	public static string GetQuestHearNoTopicText()	{ return dbArea.GetNoTopicText( GetSaveAreaID() ); }
+	public static string GetQuestShowNoItemText()	{ return dbArea.GetNoItemText( GetSaveAreaID() ); }
 
 	//-------------------------------------------------------------------------
 	// チュートリアル(dbTutorial)

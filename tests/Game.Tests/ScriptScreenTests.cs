@@ -73,11 +73,15 @@ public class ScriptScreenTests
 		Assert.Empty(Finish(KeyCode.Escape));
 		Assert.True(uiTalk.IsCancel());
 
-		// a character with no topics: the notice, closed by any key
-		Start("sample/talk_none", () => GameObject.Find("uiTalkWindow") != null);
-		Assert.Equal(dbCore.GetStrMenu(18), TextOf("uiTalkWindow", "NoItems").text);
-		Assert.Empty(Finish(KeyCode.Return));
-		Assert.Null(GameObject.Find("uiTalkWindow"));
+		// a character with no topics: the notice (the area's own, else the common one), closed by any key
+		foreach (int area in new[] { 5, 6 })
+		{
+			dbSavedata.SetSaveAreaID(area);
+			Start("sample/talk_none", () => GameObject.Find("uiTalkWindow") != null);
+			Assert.Equal(area == 6 ? "武家屋敷の前は静かだ。" : dbCore.GetStrMenu(18), TextOf("uiTalkWindow", "NoItems").text);
+			Assert.Empty(Finish(KeyCode.Return));
+			Assert.Null(GameObject.Find("uiTalkWindow"));
+		}
 	}
 
 	[Fact]
