@@ -23,9 +23,18 @@ namespace UnityEngine
 		{
 			if (parent_ == p) return;
 			bool was = gameObject.activeInHierarchy;
+			Vector3 pos = position, scale = lossyScale;
+			Quaternion rot = rotation;
 			if (parent_ != null) parent_.children.Remove(this); else Engine.roots.Remove(gameObject);
 			parent_ = p;
 			if (p != null) p.children.Add(this); else Engine.roots.Add(gameObject);
+			if (worldPositionStays)
+			{
+				position = pos;
+				rotation = rot;
+				Vector3 ps = p != null ? p.lossyScale : Vector3.one;
+				localScale = new Vector3(ps.x == 0 ? 0 : scale.x / ps.x, ps.y == 0 ? 0 : scale.y / ps.y, ps.z == 0 ? 0 : scale.z / ps.z);
+			}
 			if (was != gameObject.activeInHierarchy) Engine.ActivationChanged(gameObject, !was);
 		}
 
