@@ -324,6 +324,22 @@ public class dbSavedata
 	//-------------------------------------------------------------------------
 	// セーブデータ変換
 	//-------------------------------------------------------------------------
+	/// <summary>
+	/// 読めなければ null.
+	/// </summary>
+	static T FromBinary<T>( byte[] bytes, bool crypto ) where T : class
+	{
+		try
+		{
+			return new BraraVo.Data.Binary().BinaryToObject<T>( bytes, crypto );
+		}
+		catch( Exception ex )
+		{
+			Debug.LogError( typeof(T).Name + ": " + ex.Message );
+			return null;
+		}
+	}
+
 	public static byte[] GetSystemSaveDataBinary( bool crypto )
 	{
 		sys.keyConfig = sysInput.ExportKeyConfig();
@@ -332,18 +348,10 @@ public class dbSavedata
 
 	public static bool SetSystemSaveDataBinary( byte[] bytes, bool crypto )
 	{
-		try
-		{
-			SystemData data = new BraraVo.Data.Binary().BinaryToObject<SystemData>( bytes, crypto );
-			if( data == null ) return false;
-			sys = data;
-			return true;
-		}
-		catch( Exception ex )
-		{
-			Debug.LogError( "system data: " + ex.Message );
-			return false;
-		}
+		SystemData data = FromBinary<SystemData>( bytes, crypto );
+		if( data == null ) return false;
+		sys = data;
+		return true;
 	}
 
 	/// <summary>
@@ -362,17 +370,9 @@ public class dbSavedata
 
 	public static bool SetLocalSaveDataBinary( byte[] bytes, bool crypto )
 	{
-		try
-		{
-			LocalData data = new BraraVo.Data.Binary().BinaryToObject<LocalData>( bytes, crypto );
-			if( data == null ) return false;
-			local = data;
-			return true;
-		}
-		catch( Exception ex )
-		{
-			Debug.LogError( "local data: " + ex.Message );
-			return false;
-		}
+		LocalData data = FromBinary<LocalData>( bytes, crypto );
+		if( data == null ) return false;
+		local = data;
+		return true;
 	}
 }

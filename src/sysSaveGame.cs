@@ -7,7 +7,7 @@ using UnityEngine;
 public class sysSaveGame : MonoBehaviour
 {
 	private sysSaveGameFile m_File = new sysSaveGameFile();
-	private ISaveGame m_Impl;
+	private ISaveGame m_Impl { get { return m_File; } }
 	private CB_SAVEGAME_SAVE m_cbSave;
 	private CB_SAVEGAME_LOAD m_cbLoad;
 	private CB_SAVEGAME_FINALLY m_cbFinally;
@@ -15,11 +15,6 @@ public class sysSaveGame : MonoBehaviour
 	private int m_FocusPos;
 	private bool m_SystemRun;
 	private bool m_Canceled;
-
-	public sysSaveGame()
-	{
-		m_Impl = m_File;
-	}
 
 	public void Initialize( CB_INIT_PARAMS cbInit )
 	{

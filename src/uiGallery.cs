@@ -63,12 +63,6 @@ public class uiGallery : MonoBehaviour
 	{
 		if( !opened ) return;
 
-		if( !scenario.isRun() )
-		{
-			mine = null;
-			Destroy( gameObject );
-			return;
-		}
 		scenario.ActiveControl();
 		if( sysInput.Trg( GameKey.Back ) || sysInput.isMouseClickR() )
 		{

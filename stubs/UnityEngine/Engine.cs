@@ -38,7 +38,7 @@ namespace UnityEngine
 		{
 			SceneManagement.SceneManager.ProcessPending();
 			var behaviours = AllGameObjects().SelectMany(g => g.components).OfType<MonoBehaviour>()
-				.OrderBy(b => b.GetType().GetCustomAttribute<DefaultExecutionOrder>()?.order ?? 0).ToList();
+				.OrderBy(b => Order(b.GetType())).ToList();
 			foreach (MonoBehaviour b in behaviours)
 			{
 				if (b.started || !b.isActiveAndEnabled) continue;
@@ -70,6 +70,14 @@ namespace UnityEngine
 		{
 			list.Add(g);
 			foreach (Transform c in g.transform.children.ToList()) Walk(c.gameObject, list);
+		}
+
+		static readonly Dictionary<Type, int> orderCache = new Dictionary<Type, int>();
+		static int Order(Type type)
+		{
+			if (!orderCache.TryGetValue(type, out int order))
+				orderCache[type] = order = type.GetCustomAttribute<DefaultExecutionOrder>()?.order ?? 0;
+			return order;
 		}
 
 		internal static object Call(Component c, string method)
