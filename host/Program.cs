@@ -1,11 +1,12 @@
 // The start: plays Unity's part and no more (DESIGN). Loads the first scene, then reads typed lines
-// from standard input (key NAME, hold NAME N, click, rclick, wheel up|down, wait N, screen, quit),
-// runs frames and prints the engine log as it goes.
+// from standard input (key NAME, hold NAME N, click [PATH], rclick, wheel up|down, wait N, screen,
+// quit), runs frames and prints the engine log as it goes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -23,10 +24,16 @@ public static class Host
 		Console.OutputEncoding = Encoding.UTF8;
 		Engine.OnLog += line => Console.WriteLine("[engine] " + line);
 		Scenes.Register();
-		// "--scene a,b" loads a, then b over it
-		foreach (string name in scene.Split(','))
-			SceneManager.LoadScene(name, name == scene.Split(',')[0] ? LoadSceneMode.Single : LoadSceneMode.Additive);
+		// "--scene a,b" loads a, then b over it once the shared systems (GameCommon) are there
+		string[] names = scene.Split(',');
+		SceneManager.LoadScene(names[0]);
 		Engine.Frame();
+		for (int i = 1; i < names.Length; i++)
+		{
+			for (int f = 0; f < frameLimit && !GameCommon.isInitialized(); f++) Run(1);
+			SceneManager.LoadScene(names[i], LoadSceneMode.Additive);
+			Engine.Frame();
+		}
 		string line;
 		while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
 		{
@@ -38,13 +45,13 @@ public static class Host
 				{
 					case "key": Hold(string.Join(" ", w.Skip(1)), 1); break;
 					case "hold": Hold(string.Join(" ", w.Skip(1).Take(w.Length - 2)), int.Parse(w[w.Length - 1])); break;
-					case "click": Click(KeyCode.Mouse0, true); break;
+					case "click": if (w.Length > 1) ClickObject(string.Join(" ", w.Skip(1))); else Click(KeyCode.Mouse0, true); break;
 					case "rclick": Click(KeyCode.Mouse1, false); break;
 					case "wheel": Input.SetWheel(w.Length > 1 && w[1] == "down" ? -1f : 1f); Run(1); break;
 					case "wait": Run(int.Parse(w[1])); break;
 					case "screen": Console.Write(ScreenText()); break;
 					case "quit": return 0;
-					default: Console.WriteLine("? key NAME | hold NAME N | click | rclick | wheel up|down | wait N | screen | quit"); break;
+					default: Console.WriteLine("? key NAME | hold NAME N | click [PATH] | rclick | wheel up|down | wait N | screen | quit"); break;
 				}
 			}
 			catch (Exception ex) when (ex is FormatException || ex is ArgumentException || ex is IndexOutOfRangeException)
@@ -84,7 +91,16 @@ public static class Host
 		Input.SetTouches();
 	}
 
-	/// <summary>The active objects that show something: text, image, alpha, turned angle.</summary>
+	/// <summary>A click on the active object at the path, as the event system sends it (a Button's onClick), then a frame.</summary>
+	static void ClickObject(string path)
+	{
+		GameObject go = GameObject.Find(path);
+		if (go == null) Console.WriteLine("? no active object " + path);
+		else EventSystem.Click(go);
+		Run(1);
+	}
+
+	/// <summary>The active objects that show something: text, image, alpha, particles, turned angle.</summary>
 	public static string ScreenText()
 	{
 		var sb = new StringBuilder();
@@ -100,6 +116,7 @@ public static class Host
 				else parts.Add(g.GetType().Name);
 				parts.Add("alpha=" + Alpha(g).ToString("0.##"));
 			}
+			foreach (ParticleSystem ps in go.GetComponents<ParticleSystem>()) parts.Add("particles=" + (ps.isPlaying ? "playing" : "paused"));
 			float z = go.transform.localEulerAngles.z;
 			if (z != 0f) parts.Add("rot=" + z.ToString("0.#"));
 			if (parts.Count > 0) sb.AppendLine(Path(go.transform) + ": " + string.Join(" ", parts));

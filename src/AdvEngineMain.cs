@@ -113,6 +113,8 @@ public class AdvEngineMain : MonoBehaviour
 		case "movie":		uiMovie.Create( line[1] ); return mine.WaitWhile( uiMovie.isRun );
 		case "gameover":	uiGameover.Create(); return mine.WaitWhile( uiGameover.isRun );
 		case "maxmode":		return mine.MaxMode( line[1], int.Parse( line[2] ) );
+		case "save":		uiSaveLoad.SaveGame(); return mine.WaitWhile( uiSaveLoad.isRun );
+		case "delete":		uiSaveLoad.DeleteGame(); return mine.WaitWhile( uiSaveLoad.isRun );
 		default:			Debug.LogError( "unknown script command: " + line[0] ); break;
 		}
 		return null;
@@ -133,7 +135,7 @@ public class AdvEngineMain : MonoBehaviour
 			voicePath = GameCore.CreateVoicePath( voice );
 			GameSound.PlayVoice( voicePath );
 		}
-		AdvBacklog.AddItem( speaker, voicePath, text );
+		AdvBacklog.AddItem( speaker, voicePath, txtMessage.text );
 
 		do
 		{

@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// クエスト(エリア)画面. 共通システムを待ってフェードインし、エリア名の帯を出し、エリアのスクリプト(quest/エリアID)があれば始め、
-/// キャンセルでワールドマップに戻る.
+/// クエスト(エリア)画面. 共通システムを待ってフェードインし、エリア名の帯と背景の六角形を出し、エリアのスクリプト(quest/エリアID)があれば始め、
+/// キャンセルで帯と六角形を閉じてワールドマップに戻る.
 /// </summary>
 public class qsMain : MonoBehaviour
 {
@@ -25,10 +25,12 @@ public class qsMain : MonoBehaviour
 		GameScene.ScreenFadeEnd( 0.5f );
 		GameScene.PartShiftEnd();
 
-		// エリア名の帯(帯の Start の後で)
+		// エリア名の帯と背景の六角形(帯の Start の後で)
 		yield return null;
 		qsPlaceName placeName = FindObjectOfType<qsPlaceName>();
 		if( placeName != null ) placeName.Open( dbArea.GetName( dbSavedata.GetSaveAreaID() ) );
+		qsUgoBackGroup ugo = FindObjectOfType<qsUgoBackGroup>();
+		if( ugo != null ) ugo.OpenEffect();
 
 		// エリアのスクリプトがあれば始める
 		string script = "quest/" + dbSavedata.GetSaveAreaID();
@@ -45,6 +47,10 @@ public class qsMain : MonoBehaviour
 		{
 			ready = false;
 			GameSound.PlaySystemSE( "cancel" );
+			qsPlaceName placeName = FindObjectOfType<qsPlaceName>();
+			if( placeName != null ) placeName.Close();
+			qsUgoBackGroup ugo = FindObjectOfType<qsUgoBackGroup>();
+			if( ugo != null ) ugo.CloseEffect();
 			GameScene.shiftWorld( 0.25f );
 		}
 	}

@@ -15,7 +15,7 @@ public enum sysUiScrollViewControlResult
 /// <summary>
 /// キーボード・マウスで操作するスクロールリスト.
 /// 子の中で sysUiScrollViewItemInterface を持つ行をひな形に、表示する行数分の行を作り、
-/// 表示中の行に UpdateItem、決定で ClickItem を呼ぶ. キャンセルで OnCloseRequest.
+/// 表示中の行に(操作できる間は毎フレーム) UpdateItem、決定で ClickItem を呼ぶ. キャンセルで OnCloseRequest.
 /// </summary>
 public class sysUiScrollViewControl : MonoBehaviour
 {
@@ -32,6 +32,7 @@ public class sysUiScrollViewControl : MonoBehaviour
 	private bool interactive = true;
 	private bool cancelKey = true;
 	private bool cursorSE = true;
+	private bool laidOut;	// Init から非表示になるまで
 
 	public void Init()
 	{
@@ -54,6 +55,7 @@ public class sysUiScrollViewControl : MonoBehaviour
 		}
 		topIndex = 0;
 		cursorPos = 0;
+		laidOut = true;
 		Refresh();
 	}
 
@@ -76,6 +78,23 @@ public class sysUiScrollViewControl : MonoBehaviour
 	public void SetInteractive( bool flag )				{ interactive = flag; }
 	public void SetActiveControlCancelKey( bool flag )	{ cancelKey = flag; }
 	public void SetEnableCursorSE( bool flag )			{ cursorSE = flag; }
+
+	void OnDisable()
+	{
+		laidOut = false;
+	}
+
+	/// <summary>
+	/// 操作できる間、表示中の行を毎フレーム更新する(ボイスアイコンのアニメーションなど).
+	/// </summary>
+	void Update()
+	{
+		if( !laidOut || !interactive ) return;
+		foreach( sysUiScrollViewItem item in items )
+		{
+			if( item.realIndex < itemMax && item.itemInterface != null ) item.itemInterface.UpdateItem( item.realIndex );
+		}
+	}
 
 	/// <summary>
 	/// 表示中の行を更新する. 選択中でない行は薄く表示する.

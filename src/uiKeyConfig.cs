@@ -3,7 +3,7 @@ using System.Collections;
 
 /// <summary>
 /// キー設定画面. 一覧(uiKeyConfig_List)で動作を選び、新しいキーかパッドのボタンを押して割り当てる.
-/// ページキーでキーボードとパッドを切り替え、キャンセルで閉じる. 閉じるとシステムデータに保存する.
+/// ページキーでキーボードとパッドを切り替え、キャンセルで閉じる(入力待ちは右クリックで取り消す). 閉じるとシステムデータに保存する.
 /// </summary>
 public class uiKeyConfig : MonoBehaviour
 {
@@ -46,6 +46,8 @@ public class uiKeyConfig : MonoBehaviour
 	{
 		if( closing || list.isKeyWait() )
 		{
+			// 入力待ちは右クリックで取り消す(割り当てはそのまま)
+			if( !closing && sysInput.isMouseClickR() ) list.onAttachCancel();
 			return;
 		}
 		if( sysInput.Trg( GameKey.PageLeft ) || sysInput.Trg( GameKey.PageRight ) )

@@ -17,9 +17,20 @@ public class uiKeyConfig_ListItem : UIBehaviour, sysUiScrollViewItemInterface
 		txtName.text = GameKey.GetKeyTitleName( index );
 	}
 
+	/// <summary>
+	/// 割り当てを始める. パッドの方向は軸に割り当ててあり、ボタンでは変えられないので、そう知らせる.
+	/// </summary>
 	public void ClickItem( int index )
 	{
-		uiKeyConfig_List.getObj().startKeyWait( GameKey.GetKeyName( index ) );
+		string key = GameKey.GetKeyName( index );
+		if( uiKeyConfig.isModeGamePad() && ( key == GameKey.Up || key == GameKey.Down || key == GameKey.Left || key == GameKey.Right ) )
+		{
+			uiKeyConfig_List.getObj().startNotChangeMsg();
+		}
+		else
+		{
+			uiKeyConfig_List.getObj().startKeyWait( key );
+		}
 	}
 
 	void Update()

@@ -280,9 +280,10 @@ namespace UnityEngine
 			return dst;
 		}
 
-		/// <summary>Points fields that refer inside the copied hierarchy at the copies; arrays and lists are copied.</summary>
+		/// <summary>Points fields (and a button's onClick calls) that refer inside the copied hierarchy at the copies; arrays and lists are copied.</summary>
 		static void Remap(Component c, Dictionary<Object, Object> map)
 		{
+			if (c is UI.Button button) button.onClick = button.onClick.Copy(map);
 			for (Type t = c.GetType(); t != null && t.Assembly != typeof(Engine).Assembly; t = t.BaseType)
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

@@ -1,6 +1,7 @@
 // Stand-in for Unity's immediate-mode GUI, Profiler and UI raycasting: GUI.Label keeps the labels
 // drawn in the frame's OnGUI (the host prints them); EventSystem.RaycastAll hit-tests the UI
-// graphics' rectangles. Written from the game's calls, not Unity's code.
+// graphics' rectangles; EventSystem.Click clicks a button. Written from the game's calls, not
+// Unity's code.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.UI;
@@ -66,6 +67,18 @@ namespace UnityEngine.EventSystems
 				if (g.GetComponents<ICanvasRaycastFilter>().Any(f => !f.IsRaycastLocationValid(eventData.position, null))) continue;
 				raycastResults.Add(new RaycastResult { gameObject = g.gameObject });
 			}
+		}
+
+		/// <summary>
+		/// Host hook: a pointer click on the object as the event system sends it: its Button's
+		/// onClick, unless the button is off or a CanvasGroup above it blocks raycasts.
+		/// </summary>
+		public static bool Click(GameObject target)
+		{
+			Button button = target.GetComponents<Button>().FirstOrDefault();
+			if (button == null || !button.isActiveAndEnabled || !button.interactable || !Blocks(target.transform)) return false;
+			button.onClick.Invoke();
+			return true;
 		}
 
 		static bool Blocks(Transform t)

@@ -155,6 +155,8 @@ namespace UnityEngine.UI
 	public class Button : Selectable
 	{
 		public SpriteState spriteState { get; set; }
+		/// <summary>Called on a click (host: EventSystem.Click).</summary>
+		public Events.UnityEvent onClick { get; set; } = new Events.UnityEvent();
 	}
 
 	public struct SpriteState
@@ -170,6 +172,26 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.Events
 {
-	/// <summary>Unity's event namespace; the game imports it but calls nothing in it yet.</summary>
+	using System.Collections.Generic;
+
 	public delegate void UnityAction();
+
+	/// <summary>
+	/// The calls a scene or prefab wires to an event. A copy made by Instantiate points the calls on
+	/// objects inside the copied hierarchy at their copies, as Unity's persistent listeners do.
+	/// </summary>
+	public class UnityEvent
+	{
+		readonly List<UnityAction> calls = new List<UnityAction>();
+		public void AddListener(UnityAction call) { calls.Add(call); }
+		public void Invoke() { foreach (UnityAction call in calls.ToArray()) call(); }
+
+		internal UnityEvent Copy(Dictionary<Object, Object> map)
+		{
+			var copy = new UnityEvent();
+			foreach (UnityAction call in calls)
+				copy.calls.Add(call.Target is Object o && map.TryGetValue(o, out Object n) ? (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), n, call.Method) : call);
+			return copy;
+		}
+	}
 }

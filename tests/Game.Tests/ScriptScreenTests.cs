@@ -9,7 +9,10 @@ using Xunit;
 [Collection("Game")]
 public class ScriptScreenTests
 {
-	public ScriptScreenTests(GameFixture fx) { GameFixture.Quiet(); }
+	readonly GameFixture fx;
+	public ScriptScreenTests(GameFixture fx) { this.fx = fx; GameFixture.Quiet(); }
+
+	string SlotFile(int slot) { return System.IO.Path.Combine(fx.DataPath, "save", "slot" + slot.ToString("D2") + ".dat"); }
 
 	static Text Message { get { return GameObject.Find("AdvEngine/UI/Root/MessageWindow/txtMessage")?.GetComponent<Text>(); } }
 
@@ -179,5 +182,90 @@ public class ScriptScreenTests
 		Finish();
 		Assert.False(uiGameover.isRun());
 		Assert.Null(GameObject.Find("uiGameover"));
+	}
+
+	/// <summary>The save screen has opened: its slots are read and it has faded in.</summary>
+	static bool SaveScreenOpen()
+	{
+		GameObject list = GameObject.Find("Prefabs/saveload/uiSaveLoadList/Canvas/List");
+		return list != null && list.GetComponent<CanvasGroup>().alpha == 1f;
+	}
+
+	static int SaveCursor { get { return GameObject.Find("Prefabs/saveload/uiSaveLoadList").GetComponentInChildren<sysUiScrollViewControl>().GetCursorPos(); } }
+
+	/// <summary>Runs sample/save and saves into the slot (from 0) as a player would: down to it, Enter, Yes.</summary>
+	static void SaveThroughTheScript(int slot)
+	{
+		Start("sample/save", () => Message != null && Message.text == "ここで記録しておこう。");
+		GameFixture.Press(KeyCode.Return);
+		GameFixture.RunUntil(SaveScreenOpen);
+		while (SaveCursor < slot) GameFixture.Press(KeyCode.DownArrow);
+		GameFixture.Press(KeyCode.Return);
+		GameFixture.RunUntil(() => GameFixture.Find<uiYesNo>() != null);
+		Assert.Equal(string.Format(dbCore.GetStrSystem(40), slot + 1), GameFixture.Find<uiYesNo>().txtMessage.text);
+		GameFixture.Press(KeyCode.Return);
+		// the script waits while the screen saves and closes
+		GameFixture.Run(30);
+		Assert.True(uiSaveLoad.isRun());
+		Assert.Equal("ここで記録しておこう。", Message.text);
+		GameFixture.RunUntil(() => Message.text == "記録した。");
+		Assert.False(uiSaveLoad.isRun());
+		Finish();
+	}
+
+	[Fact]
+	public void ASaveLineSavesThePlayIntoTheSlotPickedAndTheScriptGoesOnOnceTheScreenHasClosed()
+	{
+		dbSavedata.SetGameStartParameter();
+		dbSavedata.SetFlag("saved_flag", 7);
+		SaveThroughTheScript(2);
+		Assert.True(System.IO.File.Exists(SlotFile(2)));
+		Assert.False(System.IO.File.Exists(SlotFile(1)));
+
+		// what was saved loads back
+		dbSavedata.SetGameStartParameter();
+		uiSaveLoad.LoadGame();
+		GameFixture.RunUntil(SaveScreenOpen);
+		Assert.Equal(2, SaveCursor);
+		GameFixture.Press(KeyCode.Return);
+		GameFixture.RunUntil(() => GameFixture.Find<uiYesNo>() != null);
+		GameFixture.Press(KeyCode.Return);
+		GameFixture.RunUntil(() => !uiSaveLoad.isRun());
+		Assert.True(uiSaveLoad.isCompleteLoaded());
+		uiSaveLoad.SetLoadFinish();
+		Assert.Equal(7, dbSavedata.GetFlag("saved_flag"));
+		System.IO.File.Delete(SlotFile(2));
+	}
+
+	[Fact]
+	public void ADeleteLineRemovesThePickedSlotAndItsDeleteAllButtonAsksTwiceThenRemovesEverySave()
+	{
+		dbSavedata.SetGameStartParameter();
+		SaveThroughTheScript(0);
+		SaveThroughTheScript(1);
+		Start("sample/delete", SaveScreenOpen);
+		GameObject deleteAll = GameObject.Find("Prefabs/saveload/uiSaveLoadList/Canvas/DeleteAll");
+		Assert.NotNull(deleteAll);
+		GameFixture.Press(KeyCode.Return);
+		GameFixture.RunUntil(() => GameFixture.Find<uiYesNo>() != null);
+		Assert.Equal(string.Format(dbCore.GetStrSystem(43), 1), GameFixture.Find<uiYesNo>().txtMessage.text);
+		Assert.Equal(new[] { "記録を整理した。" }, Finish(KeyCode.Return));
+		Assert.False(System.IO.File.Exists(SlotFile(0)));
+		Assert.True(System.IO.File.Exists(SlotFile(1)));
+
+		// the delete-all button, as a click sends it: two questions, then everything goes
+		Start("sample/delete", SaveScreenOpen);
+		Assert.True(UnityEngine.EventSystems.EventSystem.Click(deleteAll));
+		GameFixture.RunUntil(() => GameFixture.Find<uiYesNo>() != null);
+		Assert.Equal(dbCore.GetStrSystem(49), GameFixture.Find<uiYesNo>().txtMessage.text);
+		GameFixture.Press(KeyCode.Return);
+		GameFixture.RunUntil(() => GameFixture.Find<uiYesNo>()?.txtMessage.text == dbCore.GetStrSystem(50));
+		GameFixture.Press(KeyCode.Return);
+		GameFixture.RunUntil(() => GameFixture.Find<uiMsgbox>()?.txtMessage.text == dbCore.GetStrSystem(51));
+		Assert.False(System.IO.File.Exists(SlotFile(1)));
+		Assert.Equal(new[] { "記録を整理した。" }, Finish(KeyCode.Return));
+		// the system save went with them; the other tests keep one
+		uiSaveLoad.SystemSave();
+		GameFixture.RunUntil(() => !uiSaveLoad.isRun());
 	}
 }

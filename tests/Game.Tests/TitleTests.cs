@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -65,7 +66,7 @@ public class TitleTests
 		GameFixture.Run(20);
 		Assert.False(Selected("cmd_dl"));
 
-		var log = GameFixture.LogDuring(() => GameFixture.Find<titleMain>().OnClickBanner());
+		var log = GameFixture.LogDuring(() => Assert.True(EventSystem.Click(GameObject.Find("title/TitleScreen/Banner"))));
 		Assert.Contains("Application.OpenURL http://www.studio.example/r-letter", log);
 	}
 
@@ -90,7 +91,9 @@ public class TitleTests
 		GameFixture.Press(KeyCode.Return);
 		GameFixture.RunUntil(() => GameFixture.Find<uiSaveLoadDefUI>() != null);
 		GameFixture.Run(10);
-		GameFixture.Press(KeyCode.Escape);
+		// the banner takes no clicks while a command runs; the screen's close button closes it
+		Assert.False(EventSystem.Click(GameObject.Find("title/TitleScreen/Banner")));
+		Assert.True(EventSystem.Click(GameObject.Find("Prefabs/saveload/uiSaveLoadList/Canvas/Close")));
 		GameFixture.RunUntil(() => !uiSaveLoad.isRun());
 		GameFixture.Run(10);
 		Assert.True(Selected("cmd_load"));
@@ -117,13 +120,19 @@ public class TitleTests
 		dbSavedata.SetGalleryOpen(false);
 	}
 
-	[Fact]
-	public void OptionRebindsAKeyAndTheSystemSaveKeepsIt()
+	/// <summary>The menu's Option: the key config, its rows shown.</summary>
+	static void OpenOption()
 	{
 		Menu();
 		while (!Selected("cmd_option")) GameFixture.Press(KeyCode.DownArrow);
 		GameFixture.Press(KeyCode.Return);
 		GameFixture.RunUntil(() => GameFixture.Find<uiKeyConfig_ListItem>()?.txtKey.text == "UpArrow");
+	}
+
+	[Fact]
+	public void OptionRebindsAKeyAndTheSystemSaveKeepsIt()
+	{
+		OpenOption();
 		var rows = GameObject.Find("uiKeyConfig").GetComponentsInChildren<uiKeyConfig_ListItem>();
 		Assert.Equal(new[] { "上", "UpArrow" }, new[] { rows[0].txtName.text, rows[0].txtKey.text });
 		Assert.Equal(new[] { "決定", "Return" }, new[] { rows[4].txtName.text, rows[4].txtKey.text });
@@ -141,5 +150,32 @@ public class TitleTests
 		GameKey.setDefaultKeyboard();
 		uiSaveLoad.SystemSave();
 		GameFixture.RunUntil(() => !uiSaveLoad.isRun());
+	}
+
+	[Fact]
+	public void ARightClickEndsAKeyWaitKeepingTheKeyAndThePadsDirectionsCantBeChanged()
+	{
+		OpenOption();
+		uiKeyConfig_List list = uiKeyConfig_List.getObj();
+		GameFixture.Press(KeyCode.Return);
+		Assert.True(list.isKeyWait());
+		GameFixture.Press(KeyCode.Mouse1);
+		GameFixture.Run(2);
+		Assert.False(list.isKeyWait());
+		Assert.True(uiKeyConfig.isRun());
+		Assert.Equal(KeyCode.UpArrow, sysInput.GetKeymapKbd(GameKey.Up));
+
+		// pad mode: the directions are axes, so choosing one only says it can't be changed
+		GameFixture.Press(KeyCode.Q);
+		Assert.True(uiKeyConfig.isModeGamePad());
+		GameFixture.Press(KeyCode.Return);
+		GameFixture.RunUntil(() => GameFixture.Find<uiMsgbox>() != null);
+		Assert.Equal(dbCore.GetStrSystem(143), GameFixture.Find<uiMsgbox>().txtMessage.text);
+		Assert.False(list.isKeyWait());
+		GameFixture.Press(KeyCode.Return);
+		GameFixture.RunUntil(() => GameFixture.Find<uiMsgbox>() == null);
+		GameFixture.Run(20);
+		GameFixture.Press(KeyCode.Mouse1);
+		GameFixture.RunUntil(() => !uiKeyConfig.isRun());
 	}
 }

@@ -174,6 +174,8 @@ public class WorldTests
 		GameFixture.RunUntil(() => Message.text == "まずは街を歩いてみよう。");
 		GameFixture.Press(KeyCode.B);
 		GameFixture.RunUntil(() => AdvBacklog.isRun());
+		// the line as the window showed it, without its ruby
+		Assert.Equal("ここが松江……。\n今日から新しい生活が始まる。", AdvBacklog.GetItemLogText(0));
 		Image backlogIcon = GameObject.Find("AdvEngine/UI/Root/MessageWindow/Icons/Backlog").GetComponent<Image>();
 		Assert.False(backlogIcon.raycastTarget);
 		var control = GameObject.Find("AdvEngine/UI/Root/Backlog").GetComponentInChildren<sysUiScrollViewControl>();
@@ -183,9 +185,50 @@ public class WorldTests
 		var log = GameFixture.LogDuring(() => GameFixture.Press(KeyCode.Return));
 		Assert.Contains("AudioSource.Play 03_000001 (Voice0)", log);
 		Assert.Equal("まずは街を歩いてみよう。", Message.text);
-		GameFixture.Press(KeyCode.Escape);
+		// the replayed line's voice icon runs through its frames while the voice plays, then rests
+		Image voiceIcon = GameObject.Find("AdvEngine/UI/Root/Backlog/item0/VoiceIcon/body").GetComponent<Image>();
+		var frames = new System.Collections.Generic.HashSet<string>();
+		GameFixture.RunUntil(() => { frames.Add(voiceIcon.sprite.name); return !GameSound.isPlayingVoice(); });
+		GameFixture.Run(1);
+		Assert.Equal(new[] { "voice0", "voice1", "voice2", "voice3" }, frames.OrderBy(f => f));
+		Assert.Equal("voice3", voiceIcon.sprite.name);
+		// its close button closes it
+		Assert.True(UnityEngine.EventSystems.EventSystem.Click(GameObject.Find("AdvEngine/UI/Root/Backlog/Close")));
 		GameFixture.RunUntil(() => !AdvBacklog.isRun());
 		Assert.True(backlogIcon.raycastTarget);
 		while (AdvEngineMain.isScriptRun()) GameFixture.Press(KeyCode.Return);
+	}
+
+	[Fact]
+	public void TheQuestsBannerAndHexagonsOpenOnEnteringAndCloseOnBackAndTheMapHasItsScreenAroundEffect()
+	{
+		NewGameOnTheMap();
+		// the map's effect: its own smoke and flowing frame lines, and no blank stand-in for the prefab
+		Assert.True(GameObject.Find("ScreenAroundEffect/Smoke").GetComponent<ParticleSystem>().isPlaying);
+		Assert.True(GameObject.Find("ScreenAroundEffect/LineTop").GetComponent<sysUvScroll>().AddU > 0f);
+		Assert.DoesNotContain(World.transform.Cast<Transform>(), t => t.name == "screenAroundEffect");
+
+		for (int i = 0; i < 3; i++) GameFixture.Press(KeyCode.UpArrow);
+		GameFixture.Press(KeyCode.Return);
+		GameFixture.RunUntil(() => SceneManager.GetActiveScene().name == "quest" && GameFixture.Find<qsPlaceName>() != null);
+		CanvasGroup banner = GameFixture.Find<qsPlaceName>().GetComponent<CanvasGroup>();
+		MeshRenderer hexagon = GameObject.Find("qsUgoBackGroup/0/ugoMesh_white").GetComponent<MeshRenderer>();
+		Mesh hexagonMesh = hexagon.GetComponent<MeshFilter>().sharedMesh;
+		// how far the first corner is out on its ellipse (1 at the normal scale)
+		float Scale() { Vector3 v = hexagonMesh.vertices[0]; return Mathf.Sqrt(v.x * v.x / (3.36f * 3.36f) + v.y * v.y / (0.89f * 0.89f)); }
+		GameFixture.RunUntil(() => hexagon.material.color.a > 0f);
+		GameFixture.Run(2);
+		Assert.InRange(hexagon.material.color.a, 0.01f, 0.49f);
+		Assert.True(Scale() > 1.05f, "scale " + Scale());
+		GameFixture.Run(60);
+		Assert.Equal(1f, banner.alpha);
+		Assert.Equal(0.5f, hexagon.material.color.a, 3);
+		Assert.Equal(1f, Scale(), 2);
+
+		GameFixture.Press(KeyCode.Escape);
+		GameFixture.Run(8);
+		Assert.InRange(banner.alpha, 0.1f, 0.9f);
+		Assert.Equal(0f, hexagon.material.color.a);
+		GameFixture.RunUntil(() => World != null);
 	}
 }
