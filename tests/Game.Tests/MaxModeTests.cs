@@ -19,6 +19,8 @@ public class MaxModeTests
 
 	static void Quest()
 	{
+		// an area without a script of its own
+		dbSavedata.SetSaveAreaID(8);
 		SceneManager.LoadScene("quest");
 		GameFixture.RunUntil(() => GameFixture.Find<qsMain>() != null);
 		GameFixture.Run(40);
