@@ -9,6 +9,8 @@ public class qsMain : MonoBehaviour
 {
 	private static string lookPointName = string.Empty;
 	private bool ready;
+	private qsPlaceName placeName;
+	private qsUgoBackGroup ugo;
 
 	/// <summary>
 	/// クリックで選ばれた地点の名前.
@@ -27,9 +29,9 @@ public class qsMain : MonoBehaviour
 
 		// エリア名の帯と背景の六角形(帯の Start の後で)
 		yield return null;
-		qsPlaceName placeName = FindObjectOfType<qsPlaceName>();
+		placeName = FindObjectOfType<qsPlaceName>();
 		if( placeName != null ) placeName.Open( dbArea.GetName( dbSavedata.GetSaveAreaID() ) );
-		qsUgoBackGroup ugo = FindObjectOfType<qsUgoBackGroup>();
+		ugo = FindObjectOfType<qsUgoBackGroup>();
 		if( ugo != null ) ugo.OpenEffect();
 
 		// エリアのスクリプトがあれば始める
@@ -47,9 +49,7 @@ public class qsMain : MonoBehaviour
 		{
 			ready = false;
 			GameSound.PlaySystemSE( "cancel" );
-			qsPlaceName placeName = FindObjectOfType<qsPlaceName>();
 			if( placeName != null ) placeName.Close();
-			qsUgoBackGroup ugo = FindObjectOfType<qsUgoBackGroup>();
 			if( ugo != null ) ugo.CloseEffect();
 			GameScene.shiftWorld( 0.25f );
 		}

@@ -23,13 +23,14 @@ public class uiKeyConfig_ListItem : UIBehaviour, sysUiScrollViewItemInterface
 	public void ClickItem( int index )
 	{
 		string key = GameKey.GetKeyName( index );
+		uiKeyConfig_List list = uiKeyConfig_List.getObj();
 		if( uiKeyConfig.isModeGamePad() && ( key == GameKey.Up || key == GameKey.Down || key == GameKey.Left || key == GameKey.Right ) )
 		{
-			uiKeyConfig_List.getObj().startNotChangeMsg();
+			list.startNotChangeMsg();
 		}
 		else
 		{
-			uiKeyConfig_List.getObj().startKeyWait( key );
+			list.startKeyWait( key );
 		}
 	}
 
