@@ -77,11 +77,11 @@ public class DataReader
 	}
 
 	/// <summary>
-	/// Null while reading or when the name was not found.
+	/// Null while reading, when the name was not found, or when the read failed or fell short.
 	/// </summary>
 	public byte[] GetAsync()
 	{
-		if (!reader_.Reading && bytes_ != null)
+		if (!reader_.Reading && bytes_ != null && reader_.ReadSize == bytes_.Length)
 		{
 			return bytes_;
 		}

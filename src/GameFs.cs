@@ -162,7 +162,8 @@ public class GameFs : SingletonMonoBehaviour<GameFs>
 	private IEnumerator LoadFileCoroutineThreadCallback(CheckCallback check, LoadCallbackEnumerator callback, string path, params object[] objects)
 	{
 		if( GameResources.CheckPath(path) == false ) {
-			callback(null, objects);
+			// The callback is an enumerator, so it only runs when it is started.
+			yield return this.StartCoroutineAsync(callback(null, objects));
 			yield break;
 		}
 

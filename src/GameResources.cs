@@ -41,6 +41,8 @@ public class GameResources : MonoBehaviour
 		// Null when the name is not in the dictionary.
 		if (bytes == null) return null;
 		AssetBundle ab = AssetBundle.LoadFromMemory(bytes);
+		// Null too when the bundle can't be opened, e.g. while an async request holds it open.
+		if (ab == null) return null;
 
 		UnityEngine.Object obj = ab.LoadAsset(ab.GetAllAssetNames()[0]);
 		// Unload(false) keeps the returned object alive.
@@ -53,6 +55,7 @@ public class GameResources : MonoBehaviour
 		byte[] bytes = reader_.Read(path);
 		if (bytes == null) return null;
 		AssetBundle ab = AssetBundle.LoadFromMemory(bytes);
+		if (ab == null) return null;
 
 		Type obj = ab.LoadAsset<Type>(ab.GetAllAssetNames()[0]);
 		ab.Unload(false);

@@ -194,7 +194,15 @@ namespace Garrimex{
                 Writing = true;
                 stm_.BeginWrite( data, offset, size, func_, null );                
             }
-            public bool Writing { get; private set; }
+            /// <summary>
+            /// A failed write is thrown here, to the caller that waits for it, as EndWrite throws it.
+            /// </summary>
+            public bool Writing {
+                get { if ( error_ != null ) throw new IOException( "WriteAsync failed", error_ ); return writing_; }
+                private set { writing_ = value; }
+            }
+            private bool writing_;
+            private System.Exception error_;
             public void Seek( long offset )
             {
                 // Seeking past the end grows the file to offset+1 bytes, for example Seek(100) on
@@ -219,6 +227,7 @@ namespace Garrimex{
             }
             private void CallBack( System.IAsyncResult ar )
             {
+                try { stm_.EndWrite( ar ); } catch ( System.Exception e ) { error_ = e; }
                 Writing = false;
             }
         }
@@ -246,11 +255,12 @@ namespace Garrimex{
             }
             public void Read( byte[] data, int size )
             {
-                stm_.Read( data, 0, size );
+                // A short read throws EndOfStreamException rather than leaving stale bytes.
+                stm_.ReadExactly( data, 0, size );
             }
             public void Read( byte[] data, int offset, int size )
             {
-                stm_.Read( data, offset, size );                
+                stm_.ReadExactly( data, offset, size );                
             }
             public void ReadAsync( byte[] data, int size )
             {
@@ -265,6 +275,10 @@ namespace Garrimex{
                 stm_.BeginRead( data, offset, size, func_, null );
             }
             public bool Reading { get; private set; }
+            /// <summary>
+            /// The bytes the last ReadAsync read (EndRead's count), -1 when it failed.
+            /// </summary>
+            public int ReadSize { get; private set; }
             public void Seek( long offset )
             {
                 // Unlike Writer.Seek, this never changes the file length.
@@ -277,6 +291,7 @@ namespace Garrimex{
             }
             private void CallBack( System.IAsyncResult ar )
             {
+                try { ReadSize = stm_.EndRead( ar ); } catch ( System.Exception ) { ReadSize = -1; }
                 Reading = false;
             }
         }

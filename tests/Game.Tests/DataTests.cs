@@ -45,7 +45,19 @@ public class DataTests
 	{
 		var bin = new Binary();
 		byte[] bytes = bin.ObjectToBinary(Sample(), crypto);
+		// the serialized object alone, not the stream's whole buffer
+		Assert.InRange(bytes.Length, 1, 4095);
 		AssertSample(bin.BinaryToObject<SaveSample>(bytes, crypto));
+	}
+
+	[Fact]
+	public void AFailedAsyncWriteReachesTheCallerThatWaitsForIt()
+	{
+		// a full disk
+		var writer = new Garrimex.File.Writer("/dev/full", false);
+		writer.WriteAsync(new byte[1 << 16]);
+		Assert.Throws<IOException>(() => { while (writer.Writing) System.Threading.Thread.Sleep(1); });
+		writer.Close();
 	}
 
 	[Fact]

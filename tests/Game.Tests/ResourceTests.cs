@@ -38,16 +38,20 @@ public class ResourceTests
 	{
 		byte[] file = null, none = new byte[1];
 		Object prefab = null, sprite = null;
+		bool threadedNone = false;
+		System.Collections.IEnumerator Threaded(byte[] bytes, object[] o) { threadedNone = bytes == null; yield break; }
 		GameFs.LoadFile((bytes, o) => file = bytes, "game/ja/system/string/scripter");
 		GameFs.LoadFile((bytes, o) => none = bytes, "game/none");
 		Assert.Null(none);
+		// the enumerator callback runs for a bad path too, with no bytes
+		GameFs.LoadFileThreadCallback(null, Threaded, "game/none");
 		GameFs.LoadResources((obj, o) => prefab = obj, "prefabs/common/uiMsgbox");
 		GameFs.LoadResourcesSprite((obj, o) => sprite = obj, "ui/saveload/SaveIcon_003");
 		GameFsCheckExistOperation exist = GameFs.checkFileExistOperation("prefabs/common/uiMsgbox");
 		GameFsCheckExistOperation absent = GameFs.checkFileExistOperation("prefabs/none");
 		Assert.True(absent.IsDone());
 		Assert.False(absent.isFileExist);
-		GameFixture.RunUntil(() => file != null && prefab != null && sprite != null && exist.IsDone());
+		GameFixture.RunUntil(() => file != null && prefab != null && sprite != null && exist.IsDone() && threadedNone);
 		Assert.StartsWith("# dbScripterText", System.Text.Encoding.UTF8.GetString(file));
 		Assert.Equal("uiMsgbox", prefab.name);
 		Assert.IsType<Sprite>(sprite);

@@ -241,7 +241,7 @@ namespace BraraVo.Data
                             BinaryFormatter tBf = new BinaryFormatter();
                             tBf.Serialize( tCryptoStream, data );
                             tCryptoStream.FlushFinalBlock();
-                            return tMs.GetBuffer();
+                            return tMs.ToArray();
                         }
                     }
                 }
@@ -252,7 +252,7 @@ namespace BraraVo.Data
                     {
                         BinaryFormatter tBf = new BinaryFormatter();
                         tBf.Serialize( tMs, data );
-                        return tMs.GetBuffer();
+                        return tMs.ToArray();
                     }
                 }
             }
