@@ -297,14 +297,18 @@ public class sysInputPad {
 	void UpdateDown()
 	{
 
-		// Fixed slots are cleared every frame and only named entries are polled below, so fixed
-		// slots only turn on through downCompel.
+		// Fixed slots are polled by their button code; the dpad and the triggers are axes.
 		for(int i=0; i<(int)sysInput.ButtonType.NUM; i++) {
-			m_InputData[i].down = false;
+			m_InputData[i].down = m_InputData[i].code != KeyCode.None && Input.GetKey(m_InputData[i].code);
 		}
+		if(Input.GetAxis(m_InputData[(int)sysInput.ButtonType.UP].name) > 0) SetDown(sysInput.ButtonType.UP);
+		if(Input.GetAxis(m_InputData[(int)sysInput.ButtonType.DOWN].name) < 0) SetDown(sysInput.ButtonType.DOWN);
+		if(Input.GetAxis(m_InputData[(int)sysInput.ButtonType.RIGHT].name) > 0) SetDown(sysInput.ButtonType.RIGHT);
+		if(Input.GetAxis(m_InputData[(int)sysInput.ButtonType.LEFT].name) < 0) SetDown(sysInput.ButtonType.LEFT);
+		if(Input.GetAxis(m_InputData[(int)sysInput.ButtonType.LST].name) > 0) SetDown(sysInput.ButtonType.LST);
+		if(Input.GetAxis(m_InputData[(int)sysInput.ButtonType.RST].name) > 0) SetDown(sysInput.ButtonType.RST);
 
-		// Swaps which confirm button drives GAMBLE and ICON; this runs after the clear, so it
-		// copies values that are already false.
+		// Swaps which confirm button drives GAMBLE and ICON, copying the polled confirm buttons.
 		if(EnterModeCircle)
 		{
 			m_InputData[(int)sysInput.ButtonType.GAMBLE].down = m_InputData[(int)sysInput.ButtonType.BTN_CANCEL].down;
@@ -457,7 +461,7 @@ public class sysInputPad {
 	//! アップデート
 	public void update()
 	{
-		// A disabled pad keeps its last flags because nothing is cleared here.
+		// A disabled pad was released by SetEnable and stays so until it is enabled again.
 		if(!enable) return;
 
 		//左右スティックアナログ
@@ -553,6 +557,11 @@ public class sysInputPad {
 	public void SetEnable(bool flag)
 	{
 		enable = flag;
+		// A disabled pad reads as released, so no press it had stays raised while it is off.
+		if(!flag) {
+			foreach(var data in m_InputData) { data.down = data.downCompel = false; updateRepeatOne(data); }
+			foreach(var entry in m_InputEx) { entry.Value.down = entry.Value.downCompel = false; updateRepeatOne(entry.Value); }
+		}
 	}
 
 	private void vib(float largePower, float smallPower)

@@ -35,6 +35,32 @@ public class InputTests
 	}
 
 	[Fact]
+	public void FixedButtonSlotsFollowThePadsButtonsAndDpad()
+	{
+		var pad = new sysInputPad();
+		pad.init(0);
+		pad.setRepeatTime(0.4f, 0.1f);
+		// S_ENTER is button 0, BTN_ENTER button 6 (ICON in the default confirm mode), the dpad an axis
+		Input.SetKey(KeyCode.Joystick1Button0, true);
+		Input.SetKey(KeyCode.Joystick1Button6, true);
+		Input.SetAxis("dpad1_vertical", -1f);
+		pad.update();
+		Assert.True(pad.Trg(sysInput.ButtonType.S_ENTER));
+		Assert.True(pad.Trg(sysInput.ButtonType.ICON));
+		Assert.False(pad.Now(sysInput.ButtonType.GAMBLE));
+		Assert.True(pad.Now(sysInput.ButtonType.DOWN));
+		Assert.False(pad.Now(sysInput.ButtonType.UP));
+		pad.update();
+		Assert.False(pad.Trg(sysInput.ButtonType.S_ENTER));
+		Assert.True(pad.Now(sysInput.ButtonType.S_ENTER));
+		Input.SetKey(KeyCode.Joystick1Button0, false);
+		Input.SetKey(KeyCode.Joystick1Button6, false);
+		Input.SetAxis("dpad1_vertical", 0f);
+		pad.update();
+		Assert.False(pad.Now(sysInput.ButtonType.S_ENTER));
+	}
+
+	[Fact]
 	public void TheKeyMapSurvivesASystemSaveAndLoad()
 	{
 		sysInput.SetKeymapKbd(GameKey.Enter, KeyCode.Space, 0);
