@@ -12,8 +12,6 @@ public class qsFrameLine : MonoBehaviour
 
 	bool isPause;
 
-	Image __ImageObj;
-	Image m_ImageObj { get { if(__ImageObj==null){ __ImageObj = this.transform.GetComponent<Image>(); } return __ImageObj; } }
 	sysUvScroll __UvScroll;
 	sysUvScroll m_UvScroll { get { if(__UvScroll==null){ __UvScroll = this.transform.GetComponent<sysUvScroll>(); } return __UvScroll; } }
 
@@ -24,8 +22,6 @@ public class qsFrameLine : MonoBehaviour
 		}
 		// 1周(1.0)で戻す. 見た目は変わらない
 		m_UvScroll.SetOffsetUV (Mathf.Repeat (m_UvScroll.AddU + speed * Time.deltaTime, 1.0f), m_UvScroll.AddV);
-		// 頂点を作り直させてUVを反映する
-		m_ImageObj.SetVerticesDirty ();
 	}
 
 	public void Pause(bool flag)

@@ -112,8 +112,8 @@ public class sysRichOutline : Outline
 			}
 
 		} else {
-			// The outline fades together with the text through the text alpha.
-			Color32 pixel = new Color(effectColor.r, effectColor.g, effectColor.b, effectColor.a * text.color.a);	// name,param共通.
+			// The outline fades together with the text: ApplyShadow multiplies in the text alpha.
+			Color32 pixel = new Color(effectColor.r, effectColor.g, effectColor.b, effectColor.a);	// name,param共通.
 
 			//基本頂点数分をコピーしてずらす.
 			for (int i = 0; i < copyCount; ++i)

@@ -65,6 +65,8 @@ public class sysUvScroll : BaseMeshEffect {
 	public void	SetOffsetUV(float u, float v){
 		AddU = u;
 		AddV = v;
+		// 頂点を作り直させてUVを反映する
+		if (graphic != null) graphic.SetVerticesDirty();
 	}
 
 }

@@ -172,17 +172,18 @@ public class ugoMesh : MonoBehaviour
 		workVertices = new Vector3[VertMax];
 
 		int incIndex = 0;
-		// Six triangles of three indices each, all fanning out from centre vertex 6.
+		// Six triangles of three indices each, all fanning out from centre vertex 6 and all wound
+		// clockwise (corner i, corner i+1, centre), so none is culled as a back face.
 		triangles = new int[21];
 
 		//ポリゴンの頂点位置指定
 		m_indexData = new List<indexData> ();
 		m_indexData.Add (new indexData (0,1, 6));
 		m_indexData.Add (new indexData (6,1, 2));
-		m_indexData.Add (new indexData (2,6, 3));
+		m_indexData.Add (new indexData (2,3, 6));
 		m_indexData.Add (new indexData (3,4, 6));
 		m_indexData.Add (new indexData (6,4, 5));
-		m_indexData.Add (new indexData (5,6, 0));
+		m_indexData.Add (new indexData (5,0, 6));
 		for (int i = 0; i < m_indexData.Count; ++i) {
 			triangles [incIndex++] = m_indexData [i].v1;
 			triangles [incIndex++] = m_indexData [i].v2;

@@ -64,6 +64,7 @@ namespace UnityEngine.UI
 	public abstract class BaseMeshEffect : UIBehaviour
 	{
 		public bool IsActive() { return isActiveAndEnabled; }
+		protected Graphic graphic { get { return GetComponent<Graphic>(); } }
 		public abstract void ModifyMesh(VertexHelper vh);
 		void OnEnable() { Dirty(); }
 		void OnDisable() { Dirty(); }

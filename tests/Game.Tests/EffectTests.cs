@@ -39,10 +39,8 @@ public class EffectTests
 		}
 		scroll.SetOffsetUV(0.25f, -0.5f);
 		Shifted(0.25f, -0.5f);
-		// a new offset shows once the mesh is rebuilt, and is not added to the last one
+		// a new offset shows at once, and is not added to the last one
 		scroll.SetOffsetUV(0.75f, 0f);
-		Shifted(0.25f, -0.5f);
-		image.SetVerticesDirty();
 		Shifted(0.75f, 0f);
 		scroll.enabled = false;
 		Shifted(0f, 0f);
@@ -71,12 +69,11 @@ public class EffectTests
 					Assert.Equal(new Color32(255, 0, 0, v.color.a), v.color);
 				}
 		}
-		// 4 copies at distance 1 round the circle; the alpha is the outline's times the text's, and
-		// the text's again for the vertex (0.8 * 0.5 * 0.5)
+		// 4 copies at distance 1 round the circle; the alpha is the outline's times the text's (0.8 * 0.5)
 		outline.SetPresetOutlineSize(2);
 		outline.SetEffectColor(1f, 0f, 0f, 0.8f);
 		text.SetVerticesDirty();
-		Copies((0, 1, 0.2f), (1, 0, 0.2f), (0, -1, 0.2f), (-1, 0, 0.2f));
+		Copies((0, 1, 0.4f), (1, 0, 0.4f), (0, -1, 0.4f), (-1, 0, 0.4f));
 		// lightning: rings of radius 1, 2, ... fading by ring, text alpha only from the vertex
 		outline.SetLightningMode(true);
 		outline.SetLightningSize(2);
@@ -94,7 +91,8 @@ public class EffectTests
 		var go = new GameObject("ugo");
 		var ugo = go.AddComponent<ugoMesh>();
 		Mesh mesh = go.GetComponent<MeshFilter>().sharedMesh;
-		Assert.Equal(new[] { 0, 1, 6, 6, 1, 2, 2, 6, 3, 3, 4, 6, 6, 4, 5, 5, 6, 0 }, mesh.triangles.Take(18));
+		// every triangle of the fan is wound the same way (corner, next corner, centre)
+		Assert.Equal(new[] { 0, 1, 6, 6, 1, 2, 2, 3, 6, 3, 4, 6, 6, 4, 5, 5, 0, 6 }, mesh.triangles.Take(18));
 		void OnEllipse(float scale)
 		{
 			Vector3[] v = mesh.vertices;
