@@ -115,6 +115,7 @@ public class AdvBacklog : SingletonMonoBehaviour<AdvBacklog>
         m_viewControl.SetCursorPos(GetMax() - 1, true, 0f);
 
         // コールバック登録
+        m_viewControl.OnCloseRequest -= new sysUiScrollViewControl.CLOSE_REQUEST(CloseRequest);
         m_viewControl.OnCloseRequest += new sysUiScrollViewControl.CLOSE_REQUEST(CloseRequest);
         
         // TransformをScaleでフェード表示

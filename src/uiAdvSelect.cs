@@ -440,8 +440,8 @@ public class uiAdvSelect : MonoBehaviour
 
 	public void onSelectItemPointerIn(PointerEventData data, GameObject target)
 	{
-		// int.Parse throws if the last character of the name is not a digit.
-		int targetno = int.Parse(target.name[target.name.Length - 1] + "");
+		// The item index is the number after "SelectItem" in the name.
+		int targetno = int.Parse(target.name.Substring("SelectItem".Length));
 		if (targetno >= 0 && targetno < item_max)
 		{
 			pointerInMode = true;

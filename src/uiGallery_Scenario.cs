@@ -95,8 +95,8 @@ public class uiGallery_Scenario : MonoBehaviour
 		m_viewControl.SetCursorPos(0, true);
 		m_viewControl.SetEnableCursorSE(false);
 		m_viewControl.SetActiveControlCancelKey(false);
-		// This adds the handler on every Open without removing it, so repeated opens call
-		// CloseRequest more than once per request.
+		// Taken off before it is added, so repeated opens call CloseRequest once per request.
+		m_viewControl.OnCloseRequest -= CloseRequest;
 		m_viewControl.OnCloseRequest += CloseRequest;
 
 		float duration=0.1f;

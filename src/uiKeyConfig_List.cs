@@ -135,8 +135,8 @@ public partial class uiKeyConfig_List : MonoBehaviour
 		m_viewControl.SetItemMax( GameKey.GetKeyMax() );
 		m_viewControl.SetActiveControlCancelKey(false);
 		m_viewControl.SetCursorPos( 0 , true , 0f );
-		// Open calls this coroutine again, so each reopen adds another Close handler to
-		// OnCloseRequest.
+		// Open calls this coroutine again, so the handler is taken off before it is added once.
+		m_viewControl.OnCloseRequest -= Close;
 		m_viewControl.OnCloseRequest += Close;
 
 		// 展開ルーチンへ

@@ -251,6 +251,8 @@ public class uiMaxMode : MonoBehaviour
 
     public void Deleta()
     {
+        upImage.GetComponent<sysUvScroll>().DOKill();
+        downImage.GetComponent<sysUvScroll>().DOKill();
         Destroy(this.gameObject);
         is_run = false;
     }
@@ -367,6 +369,9 @@ public class uiMaxMode : MonoBehaviour
             DestroyImmediate(maxModeSprite[i], true);
         }
 
+        // ベルトのUVスクロール(無限ループ)を止める
+        upImage.GetComponent<sysUvScroll>().DOKill();
+        downImage.GetComponent<sysUvScroll>().DOKill();
 
         Destroy(this.gameObject);
         is_run = false;
@@ -455,14 +460,15 @@ public class uiMaxMode : MonoBehaviour
             break;
         }
 
-        // This scrolls AddU by -ud per cycle of `time` seconds and loops forever. A higher belt
-        // number gives a shorter cycle.
+        // This scrolls AddU by -ud per cycle of `time` seconds and loops until the overlay ends,
+        // which kills it by its target. A higher belt number gives a shorter cycle.
         DOTween.To(
             delegate (float x)
             {
             uvs.AddU = x;
             },
             0f, -1 * ud, time)
+            .SetTarget(uvs)
             .SetRelative()
             .SetEase(Ease.Linear)
             .SetLoops(-1);
@@ -1590,9 +1596,8 @@ public class uiMaxMode : MonoBehaviour
 
             _obj.transform.DOScale(Vector3.one * _scale_speed, 1.5f);
             _sub_CG.alpha = 0.75f;
-            _sub_CG.DOFade(0, 1.5f);
+            _sub_CG.DOFade(0, 1.5f).OnComplete(() => Destroy(_obj));
 
-            _obj.SetActive(false);
             yield return new WaitForSeconds(_interval);
         }
     }

@@ -186,6 +186,7 @@ public class uiSaveLoadDefUI : MonoBehaviour {
 		m_viewControl.SetCursorPos( pos, true, 0 );
 
 		// 終了リクエスト割り当て
+		m_viewControl.OnCloseRequest -= CloseRequest;
 		m_viewControl.OnCloseRequest += CloseRequest;
 
 		float time = 0.1f;

@@ -568,8 +568,8 @@ public class uiTalk : MonoBehaviour
 
     public void onSelectItemPointerIn( UnityEngine.EventSystems.PointerEventData data, GameObject target )
     {
-        // Only the last character of the name is read as the item index.
-        int _clicked_cursornum = int.Parse( target.name[target.name.Length - 1].ToString() );
+        // The item index is the number after "TalkItem" in the name (SetTalkItem).
+        int _clicked_cursornum = int.Parse( target.name.Substring( "TalkItem".Length ) );
 
         if( _clicked_cursornum >= 0 && _clicked_cursornum < item_max )
         {

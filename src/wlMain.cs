@@ -1602,6 +1602,8 @@ public class wlMain : MonoBehaviour
         }
 		else
 		{
+			// Cancelled: onClick turned the raycaster off, so clicks reach the list again.
+			setCanvasUiRaycastEnable(true);
 			updateFunc = ListView;
 			rot_speed = 1.0f;
 		}

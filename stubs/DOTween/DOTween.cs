@@ -222,6 +222,8 @@ namespace DG.Tweening
 	{
 		public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
 		public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
+		/// <summary>The object that by-target calls (DOKill, IsTweening) find the tween by.</summary>
+		public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
 		/// <summary>Relative mode: the end is the start value plus the given end.</summary>
 		public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween { t.relative = isRelative; return t; }
 		/// <summary>-1 loops forever; each loop restarts from the start value.</summary>

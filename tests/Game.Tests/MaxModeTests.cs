@@ -126,7 +126,12 @@ public class MaxModeTests
 		}, 900);
 		Assert.Equal(new[] { 1, 2, 3, 4, 1, 2, 3, 4, 1, 2, 3, 5 }, shown.Select(s => int.Parse(s.Substring(13))));
 		Ring(0f);
+		var belt = Max.FindDeep("Belt").transform.Find("Up/imageRoot/image").GetComponent<sysUvScroll>();
 		Finish();
+		// the belt's endless scroll ends with the overlay
+		float u = belt.AddU;
+		GameFixture.Run(5);
+		Assert.Equal(u, belt.AddU);
 		Assert.Equal(0, uiMaxMode.GetResultLevel());
 		Assert.False(uiMaxMode.IsSuccess());
 		Assert.Equal(0, dbSavedata.GetFlag("sample_maxmode"));

@@ -88,6 +88,25 @@ public class ScriptScreenTests
 	}
 
 	[Fact]
+	public void PointingAtATwoDigitTopicInAScrolledListPicksIt()
+	{
+		var rows = new System.Collections.Generic.List<string[]>();
+		for (int i = 0; i < 12; i++) rows.Add(new[] { "9", (900 + i).ToString(), "topic" + i });
+		dbChara.SetHearData(rows);
+		uiTalk.Create(9);
+		GameFixture.RunUntil(() => GameObject.Find("uiTalkWindow/BaseImage/Items")?.transform.childCount == 13);
+		GameFixture.Run(30);
+		// down to topic 9: the list has scrolled by 6
+		for (int i = 0; i < 9; i++) GameFixture.Press(KeyCode.DownArrow);
+		GameFixture.Find<uiTalk>().onSelectItemPointerIn(null, GameObject.Find("uiTalkWindow/BaseImage/Items/TalkItem11"));
+		GameFixture.Run(2);
+		GameFixture.Press(KeyCode.Return);
+		GameFixture.RunUntil(() => !uiTalk.isRun());
+		Assert.Equal(911, uiTalk.ReturnData());
+		dbChara.SetHearData(dbTable.Parse(((TextAsset)GameResources.Load(GameCore.getGameBase() + "/system/hear")).bytes));
+	}
+
+	[Fact]
 	public void ShowItemPagesTheOwnedItemsAndRunsThePickedOnesScript()
 	{
 		dbSavedata.SetGameStartParameter();

@@ -115,6 +115,12 @@ public class WorldTests
 		Enter();
 		for (int i = 0; i < 3; i++) GameFixture.Press(KeyCode.UpArrow);
 		Assert.True(dbSavedata.WorldIsNew(8));
+		// Back in the pick's short wait cancels it, and the list takes clicks again
+		GameFixture.Press(KeyCode.Return);
+		GameFixture.Press(KeyCode.Escape);
+		GameFixture.Run(40);
+		Assert.Equal("world", SceneManager.GetActiveScene().name);
+		Assert.True(World.transform.Find("Canvas-Ui").GetComponent<GraphicRaycaster>().enabled);
 		var log = GameFixture.LogDuring(() =>
 		{
 			GameFixture.Press(KeyCode.Return);
