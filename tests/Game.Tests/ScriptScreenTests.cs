@@ -103,7 +103,9 @@ public class ScriptScreenTests
 		GameFixture.Press(KeyCode.Return);
 		GameFixture.RunUntil(() => !uiTalk.isRun());
 		Assert.Equal(911, uiTalk.ReturnData());
-		dbChara.SetHearData(dbTable.Parse(((TextAsset)GameResources.Load(GameCore.getGameBase() + "/system/hear")).bytes));
+		// the tables back as the game loads them
+		dbCore.Initialize();
+		GameFixture.RunUntil(dbCore.isInitialized);
 	}
 
 	[Fact]
