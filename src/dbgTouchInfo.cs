@@ -40,13 +40,13 @@ public class dbgTouchInfo : MonoBehaviour {
             // レイキャストして、結果をリストに格納する.
             EventSystem.current.RaycastAll( ped, listRayCast );
 
-            int   before = 0;
+            int   hitCount = 0;
             string hitStr = string.Empty;
 
             foreach ( RaycastResult result in listRayCast ) {
-                // before counts the entries appended. It puts a newline between entries and
+                // hitCount counts the entries appended. It puts a newline between entries and
                 // triggers the "---" text when nothing was hit.
-                if ( before > 0 ) {
+                if ( hitCount > 0 ) {
                     hitStr += "\n";
                 }
 
@@ -62,13 +62,13 @@ public class dbgTouchInfo : MonoBehaviour {
                               "\n";
                 }
 
-                before++;
+                hitCount++;
             }
 
             // リストに結果が格納されている.
             RectTransform rtf = transform as RectTransform;
 
-            if ( before == 0 ) {
+            if ( hitCount == 0 ) {
                 hitStr = "---";
             }
 

@@ -26,7 +26,7 @@ public class qsUgoBackGroup : MonoBehaviour
 	public float whiteAlpha = 0.5f;
 	public float blackAlpha = 1.0f;
 
-	int m_aciveCursor;
+	int m_activeCursor;
 	ugoData[] m_ugo;
 
 	// Use this for initialization
@@ -152,11 +152,11 @@ public class qsUgoBackGroup : MonoBehaviour
 	{
 		// The newly selected copy is hidden at once and the previously selected one is restored
 		// and given a speed burst.
-		int oldIndex = m_aciveCursor;
-		m_aciveCursor = index;
+		int oldIndex = m_activeCursor;
+		m_activeCursor = index;
 		for (int i = 0; i < m_ugo.Length; ++i) {
 			// When index equals the old cursor only this branch runs, so the copy stays hidden.
-			if (i == m_aciveCursor) {
+			if (i == m_activeCursor) {
 				m_ugo [i].ugoWhite.DOAlpha (0f, 0, 0);
 				m_ugo [i].ugoBlack.DOAlpha (0f, 0, 0);
 			}

@@ -578,7 +578,7 @@ public class sysInputPad {
 		vib(vibrationLargePower, vibrationSmallPower);
 	}
 
-	public void SetStichSyncroMode(bool flag)
+	public void SetStickSyncroMode(bool flag)
 	{
 		m_syncroStickMode = flag;
 	}

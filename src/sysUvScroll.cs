@@ -35,9 +35,9 @@ public class sysUvScroll : BaseMeshEffect {
 			return;
 		}
 
-		int gap = verts.Count * 2;
-		if (verts.Capacity < gap) {
-			verts.Capacity = gap;
+		int neededCapacity = verts.Count * 2;
+		if (verts.Capacity < neededCapacity) {
+			verts.Capacity = neededCapacity;
 		}
 
 		for (int i=0 ; i<verts.Count ; i++) {

@@ -37,11 +37,11 @@ public class titleMain : MonoBehaviour {
     private int M_Cmd_num = CMD_MAX;
     public bool isDevelopMode = false;
     private titleMain.UPDATE_FUNC updateFunc = null;
-    private titleMain.e_FUNK_STATE Logo_state;
+    private titleMain.e_FUNC_STATE Logo_state;
     private titleMain.UPDATE_FUNC updateTitleFunc;
     public float title_timer = 0f;
 	//Cmdを選択する由来のポインター
-    private titleCmd turget_cmd;
+    private titleCmd target_cmd;
     private bool change_cmd;
     private bool changeTitleScreen_isrun;
     private int changetitle_to;
@@ -63,7 +63,7 @@ public class titleMain : MonoBehaviour {
     }
 
     private delegate void UPDATE_FUNC();
-    public enum e_FUNK_STATE {
+    public enum e_FUNC_STATE {
         start,
         close,
         opening,
@@ -307,10 +307,10 @@ public class titleMain : MonoBehaviour {
         // Logo_state starts at its default value, start, so the first LogoUpdate calls LogoStart.
         // LogoOpening_IE moves the state away from start in the same frame, so LogoStart runs only
         // once.
-        if (Logo_state == e_FUNK_STATE.start) {
+        if (Logo_state == e_FUNC_STATE.start) {
             LogoStart();
         }
-        if (Logo_state == e_FUNK_STATE.end) {
+        if (Logo_state == e_FUNC_STATE.end) {
             LogoEnd();
         }
     }
@@ -320,27 +320,27 @@ public class titleMain : MonoBehaviour {
     }
     void LogoEnd() {
         updateFunc = StartTitle;
-        Logo_state = e_FUNK_STATE.none;
+        Logo_state = e_FUNC_STATE.none;
         Logo_Obj.SetActive(false);
     }
 
     IEnumerator LogoOpening_IE() {
         // The opening and open states are set back to back within one frame. Only end is ever
         // waited for, after LogoClosing_IE.
-        Logo_state = e_FUNK_STATE.opening;
+        Logo_state = e_FUNC_STATE.opening;
 		fade_Img.SetAlpha(0);
         StartCoroutine(LogoProgression_IE());
-        Logo_state = e_FUNK_STATE.open;
+        Logo_state = e_FUNC_STATE.open;
         yield return null;
     }
 
     IEnumerator LogoClosing_IE()
     {
-        Logo_state = e_FUNK_STATE.closing;
+        Logo_state = e_FUNC_STATE.closing;
         fade_Img.DOKill();
 		fade_Img.DOFade(1f, 0.5f);
         yield return new WaitForSeconds(0.5f);
-        Logo_state = e_FUNK_STATE.end;
+        Logo_state = e_FUNC_STATE.end;
         yield return null;
     }
 
@@ -724,16 +724,16 @@ public class titleMain : MonoBehaviour {
             tmp_obj = base.transform.FindDeep("cmd_start");
         }
         if( tmp_obj != null) {
-            turget_cmd = tmp_obj.GetComponent<titleCmd>();
+            target_cmd = tmp_obj.GetComponent<titleCmd>();
         }else {
             Debug.Log ("見つからない");
         }
         
         change_cmd = true;
         updateTitleFunc = CmdTitleScreen;
-        turget_cmd.SelectOn();
+        target_cmd.SelectOn();
         Cursor_Obj.SetActive(true);
-        Cursor_Obj.transform.localPosition = turget_cmd.transform.localPosition;
+        Cursor_Obj.transform.localPosition = target_cmd.transform.localPosition;
         Cursor_Obj.transform.AddLocalPositionX(-250);
         
         }
@@ -754,15 +754,15 @@ public class titleMain : MonoBehaviour {
     {
         // Ignores target changes, for example from pointer hover, before a command has first been
         // selected.
-        if (turget_cmd == null) return;
-        if (turget_cmd != nextTarget)
+        if (target_cmd == null) return;
+        if (target_cmd != nextTarget)
         {
             GameSound.PlaySystemSE("cursor");
         }
-        turget_cmd.SelectOff();
-        turget_cmd = nextTarget;
-        turget_cmd.SelectOn();
-        Cursor_Obj.transform.localPosition = turget_cmd.transform.localPosition;
+        target_cmd.SelectOff();
+        target_cmd = nextTarget;
+        target_cmd.SelectOn();
+        Cursor_Obj.transform.localPosition = target_cmd.transform.localPosition;
         Cursor_Obj.transform.AddLocalPositionX(-250);
     }
 
@@ -772,12 +772,12 @@ public class titleMain : MonoBehaviour {
         GameObject tmp_obj = null;
         if (sysInput.Trg(GameKey.Enter))
         {
-            onEnterCommand(turget_cmd);
+            onEnterCommand(target_cmd);
             return;
         }
         if (sysInput.Trg(GameKey.Back) || sysInput.isMouseDownR())
         {
-            turget_cmd.SelectOff();
+            target_cmd.SelectOff();
             Cursor_Obj.SetActive(false);
 			changetitle_to = 0;
             updateTitleFunc = StartChangeTitleScreen;
@@ -787,16 +787,16 @@ public class titleMain : MonoBehaviour {
         
         if (sysInput.Rep(GameKey.Up)){
 			// The GetNextCmd arguments are 0 right, 1 left, 2 up and 3 down.
-			tmp_obj = turget_cmd.GetNextCmd(2);
+			tmp_obj = target_cmd.GetNextCmd(2);
 			change_cmd = true;
 		}else if (sysInput.Rep(GameKey.Down)){
-			tmp_obj = turget_cmd.GetNextCmd(3);
+			tmp_obj = target_cmd.GetNextCmd(3);
 			change_cmd = true;
 		}else if (sysInput.Rep(GameKey.Right)){
-			tmp_obj = turget_cmd.GetNextCmd(0);
+			tmp_obj = target_cmd.GetNextCmd(0);
 			change_cmd = true;
 		}else if (sysInput.Rep(GameKey.Left)){
-			tmp_obj = turget_cmd.GetNextCmd(1);
+			tmp_obj = target_cmd.GetNextCmd(1);
 			change_cmd = true;
 		}
 		

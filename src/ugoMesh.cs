@@ -128,7 +128,7 @@ public class ugoMesh : MonoBehaviour
 		//ポヨンポヨンのランダム座標スターティングポイント
 		target = new targetCircle[VertMax];
 		float startRot = Random.Range (0, 360f);
-		float rad;
+		float speed;
 
 		//楕円体の長さ指定
 		float ex = 3.36f;
@@ -137,22 +137,22 @@ public class ugoMesh : MonoBehaviour
 		// Six outer corners spread about 60 degrees apart, each jittered by up to 5 degrees.
 		float interval = 360f / (target.Length - 1);
 
-		float baseDulation = Random.Range (0.1f, 0.3f);
+		float baseSpeed = Random.Range (0.1f, 0.3f);
 
 		for (int i = 0; i < target.Length - 1; ++i) {
 			target [i] = new targetCircle ();
 			// Corners 0, 2 and 4 get a larger speed range; even corners also turn the opposite
 			// way, so neighbours pull against each other.
 			if(i == 0 || i ==2 || i==4) {
-				rad = Random.Range (baseDulation * 1.3f, baseDulation*2.4f);
+				speed = Random.Range (baseSpeed * 1.3f, baseSpeed*2.4f);
 			}
 			else{
-				rad = Random.Range (baseDulation , baseDulation);
+				speed = Random.Range (baseSpeed , baseSpeed);
 			}
 			isReverse = i % 2 == 0 ? true : false;
-			if (isReverse) rad *= -1; // 反転
+			if (isReverse) speed *= -1; // 反転
 
-			target [i].Init (i, startRot, rad, ex, ey);
+			target [i].Init (i, startRot, speed, ex, ey);
 			startRot += interval+Random.Range(-5f,5f);
 		}
 

@@ -55,7 +55,7 @@ public class uiAdvSelect : MonoBehaviour
 	public int scroll_amount;          //表示項目番号
 	public int cursor_hierarchynum;    //階層数
 
-	private float corsor_icon_rot_speed = 1f;
+	private float cursor_icon_rot_speed = 1f;
 	private bool change_item;			//アイテムが変わったか
 
 	private bool m_isSelectItemEnterTrigger;
@@ -318,7 +318,7 @@ public class uiAdvSelect : MonoBehaviour
 		scroll_amount = 0;
 		cursor_hierarchynum = 0;
 		// Rotation speed while choosing; DecisionItem_IE raises it to 4.5.
-		corsor_icon_rot_speed = 3f;
+		cursor_icon_rot_speed = 3f;
 		change_item = false;
 	}
 
@@ -562,7 +562,7 @@ public class uiAdvSelect : MonoBehaviour
 	{
 		var _cursor_CG = Cursor_Obj.GetComponent<CanvasGroup>();
 
-		corsor_icon_rot_speed = 4.5f;
+		cursor_icon_rot_speed = 4.5f;
 
 		//透明→白
 		Item_Img_L[select_item_listnum].SetAlpha(0.0f);
@@ -679,10 +679,10 @@ public class uiAdvSelect : MonoBehaviour
 	private void CursorIconRot()
 	{
 		//回転
-		Cursoricon1_Obj.transform.AddEulerAnglesZ(Time.deltaTime * corsor_icon_rot_speed * -100);
+		Cursoricon1_Obj.transform.AddEulerAnglesZ(Time.deltaTime * cursor_icon_rot_speed * -100);
 		// The two icons turn in opposite directions at speed × 100 degrees per second, e.g. 300 at
 		// speed 3.
-		Cursoricon2_Obj.transform.AddEulerAnglesZ(Time.deltaTime * corsor_icon_rot_speed * 100);
+		Cursoricon2_Obj.transform.AddEulerAnglesZ(Time.deltaTime * cursor_icon_rot_speed * 100);
 	}
 
 	//*******************************************

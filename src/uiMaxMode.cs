@@ -945,11 +945,11 @@ public class uiMaxMode : MonoBehaviour
         }
 
         // This is the index i passed as the extra argument to LoadResources.
-        int int_one = (int)objects[0];
+        int index = (int)objects[0];
 
         Texture2D tex = (Texture2D)obj;
         Sprite temp = Sprite.Create(tex, new Rect(0.0f, 0.0f, tex.width, tex.height), new Vector2(0.5f, 0.5f), 100.0f);
-        MainText_Spr[int_one] = temp;
+        MainText_Spr[index] = temp;
 
         callback_run = false;
     }

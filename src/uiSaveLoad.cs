@@ -101,7 +101,7 @@ public class uiSaveLoadDefUI : MonoBehaviour {
 	public int getFocusPosLatest()
 	{
         int index = 0;
-		long gole = 0;
+		long latest = 0;
 
         // Picks the slot with the newest save time; returns 0 when no slot exists or every
         // timestamp is zero, since only a strictly larger total replaces the current best.
@@ -127,10 +127,10 @@ public class uiSaveLoadDefUI : MonoBehaviour {
 			total += headerData[i].getSaveSeconds() * 1;
 
 			// Strict comparison keeps the lowest slot index when two saves share the same second.
-			if (gole < total)
+			if (latest < total)
             {
                 index = i;
-				gole = total;
+				latest = total;
             }
         }
 		return index;

@@ -163,7 +163,7 @@ public class uiShowItemMain : MonoBehaviour
         }
 
 
-        ArroeIcon();
+        ArrowIcon();
 
         ItemNum();
 
@@ -353,7 +353,7 @@ public class uiShowItemMain : MonoBehaviour
                 move_sign = 1;
             }
 
-            ArroeIcon();
+            ArrowIcon();
 
             // This rejects an out-of-range or zero step. With a single item, both edge cases give
             // a step of 0, so paging does nothing.
@@ -477,7 +477,7 @@ public class uiShowItemMain : MonoBehaviour
         GameObject Item_Obj = res.asset as GameObject;
 
         GameObject Clone = null;
-        CanvasGroup _Cloone_cg = null;
+        CanvasGroup _Clone_cg = null;
 
         if (Item_Obj != null)
         {
@@ -498,8 +498,8 @@ public class uiShowItemMain : MonoBehaviour
             Clone_recttrans.SetLocalScale(1, 1, 1);
 
             //透明度の設定 最初は見えないように見えたようにする
-            _Cloone_cg = Clone.GetComponent<CanvasGroup>();
-            _Cloone_cg.alpha = 0f;
+            _Clone_cg = Clone.GetComponent<CanvasGroup>();
+            _Clone_cg.alpha = 0f;
 
             //アイテムの種類を指定
             Clone_itempart.item_kind = item_num;
@@ -511,7 +511,7 @@ public class uiShowItemMain : MonoBehaviour
             }
 
             //文字を表示
-            _Cloone_cg.DOFade(1, 0.2f);
+            _Clone_cg.DOFade(1, 0.2f);
         }
 
         yield return 0;
@@ -580,7 +580,7 @@ public class uiShowItemMain : MonoBehaviour
 
         is_move_in_f = false;
         
-        ArroeIcon();
+        ArrowIcon();
         
         yield break;
     }
@@ -617,7 +617,7 @@ public class uiShowItemMain : MonoBehaviour
 
         is_move_out_f = false;
 
-        ArroeIcon();
+        ArrowIcon();
 
         yield break;
     }
@@ -645,7 +645,7 @@ public class uiShowItemMain : MonoBehaviour
         yield break;
     }
     
-    private void ArroeIcon()
+    private void ArrowIcon()
     {
         if (is_disp_arrow_)
         {

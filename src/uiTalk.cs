@@ -63,7 +63,7 @@ public class uiTalk : MonoBehaviour
     GameObject Cursoricon2_Obj;
     public Sprite ItemOnImg;
     public Sprite ItemOffImg;
-    float corsor_icon_rot_speed = 1.0f;
+    float cursor_icon_rot_speed = 1.0f;
     CanvasGroup ArrowU_CG;
     CanvasGroup ArrowD_CG;
     Image ArrowU_Img;
@@ -463,7 +463,7 @@ public class uiTalk : MonoBehaviour
             scroll_amount = 0;
             cursor_hierarchynum = 0;
             // At speed 3 the cursor icons turn 300 degrees per second.
-            corsor_icon_rot_speed = 3.0f;
+            cursor_icon_rot_speed = 3.0f;
         }
     }
 
@@ -569,13 +569,13 @@ public class uiTalk : MonoBehaviour
     public void onSelectItemPointerIn( UnityEngine.EventSystems.PointerEventData data, GameObject target )
     {
         // The item index is the number after "TalkItem" in the name (SetTalkItem).
-        int _clicked_cursornum = int.Parse( target.name.Substring( "TalkItem".Length ) );
+        int targetno = int.Parse( target.name.Substring( "TalkItem".Length ) );
 
-        if( _clicked_cursornum >= 0 && _clicked_cursornum < item_max )
+        if( targetno >= 0 && targetno < item_max )
         {
             pointerInMode = true;
             // Stored as a visible row: item 3 with scroll_amount 2 gives row 1.
-            pointerIn_cursornum = _clicked_cursornum - scroll_amount;
+            pointerIn_cursornum = targetno - scroll_amount;
 
             // Lets the cursor follow the pointer quickly.
             cursorMoveTime = 0.02f;
@@ -667,7 +667,7 @@ public class uiTalk : MonoBehaviour
     {
         CanvasGroup _cursor_CG = Cursor_Obj.GetComponent<CanvasGroup>();
 
-        corsor_icon_rot_speed = 4.5f;
+        cursor_icon_rot_speed = 4.5f;
         Item_Img_L[select_item_listnum].SetAlpha( 0.0f );
         // Blinks three times, 0.1 s each, inside the 0.5 s wait.
         Item_Img_L[select_item_listnum].DOFade( 1, 0.1f ).SetLoops( 3 );
@@ -731,8 +731,8 @@ public class uiTalk : MonoBehaviour
     void CursorIconRot()
     {
         // The two icons turn in opposite directions.
-        Cursoricon1_Obj.transform.AddEulerAnglesZ( Time.deltaTime * corsor_icon_rot_speed * -100.0f);
-        Cursoricon2_Obj.transform.AddEulerAnglesZ( Time.deltaTime * corsor_icon_rot_speed * 100.0f);
+        Cursoricon1_Obj.transform.AddEulerAnglesZ( Time.deltaTime * cursor_icon_rot_speed * -100.0f);
+        Cursoricon2_Obj.transform.AddEulerAnglesZ( Time.deltaTime * cursor_icon_rot_speed * 100.0f);
     }
 
     void ArrowDraw()

@@ -17,12 +17,12 @@ namespace Garrimex{
         /// </summary>
         public static void Update()
         {
-            Touch[] pk = UnityEngine.Input.touches;
-            bool public_flag = (pk != null) && pk.Length > 0;
+            Touch[] touches = UnityEngine.Input.touches;
+            bool touching = (touches != null) && touches.Length > 0;
             // Edge is true only on the Update where touches go from none to some. Call Update once
             // per frame before reading Push or Edge.
-            Edge = !Push && public_flag;
-            Push = public_flag;
+            Edge = !Push && touching;
+            Push = touching;
         }
     }
 }

@@ -216,11 +216,11 @@ namespace BraraVo.Data
         /// <summary>
         /// バイナリ変換.
         /// </summary>
-        public byte[] ObjectToBinary( object data, bool isCrpyto = false )
+        public byte[] ObjectToBinary( object data, bool isCrypto = false )
         {
             try
             {
-                if ( isCrpyto == true )
+                if ( isCrypto == true )
                 {
                     int tUseMaxSize = 507904;
                     using (MemoryStream tMs = new MemoryStream(tUseMaxSize))

@@ -20,12 +20,12 @@ namespace BraraVo.Data
         /// </summary>
         new public void SaveObject(string path, object data )
         {
-            XmlSerializer searializer = new XmlSerializer( data.GetType() );
+            XmlSerializer serializer = new XmlSerializer( data.GetType() );
             using( var ms = new MemoryStream() )
             using( var sr = new StreamReader(ms) )
             using( var sw = new StreamWriter( ms, Encoding.UTF8 ) )
             {
-                searializer.Serialize( sw, data );
+                serializer.Serialize( sw, data );
                 ms.Seek( 0, SeekOrigin.Begin );
                 string result = sr.ReadToEnd();
                 base.SaveObject( path, result );
