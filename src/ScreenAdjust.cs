@@ -6,7 +6,7 @@ using UnityEngine;
 public class ScreenAdjust : MonoBehaviour {
 
     void Start () {
-        Camera camera = GetComponent<Camera >() as Camera;
+        Camera camera = GetComponent<Camera >();
         if( camera == null ) return;
 
         float w = (float)camera.pixelWidth;

@@ -42,7 +42,7 @@ public class qsUgoBackGroup : MonoBehaviour
 		m_ugo = new ugoData[7];
 		for (int i = 0; i < m_ugo.Length; ++i) {
 			m_ugo [i] = new ugoData ();
-			m_ugo [i].gameObj = GameObject.Instantiate (baseUgo) as GameObject;
+			m_ugo [i].gameObj = GameObject.Instantiate (baseUgo);
 			m_ugo [i].gameObj.name = i.ToString();
 			// Uses ugoBase's local position as a world position before parenting, and fixedPos
 			// then records the resulting local position.

@@ -214,7 +214,7 @@ public class uiMaxMode : MonoBehaviour
         // マックスモード生成
         if (prefab != null)
         {
-            Obj = Instantiate(prefab) as GameObject;
+            Obj = Instantiate(prefab);
             // Create looks for this name to refuse a second overlay.
             Obj.name = "uiMaxMode";
         }
@@ -1582,7 +1582,7 @@ public class uiMaxMode : MonoBehaviour
     {
         for (int j = 0; j < _count; j++)
         {
-            GameObject _obj = Instantiate(SubText_obj) as GameObject;
+            GameObject _obj = Instantiate(SubText_obj);
             _obj.transform.SetParent(SubTextParent_obj.transform);
             _obj.transform.localPosition = Vector3.zero;
             _obj.transform.localScale = Vector3.one;
@@ -1626,7 +1626,7 @@ public class uiMaxMode : MonoBehaviour
         for (int i = 0; i < ripplePool.Length; i++)
         {
             ripplePool[i] = new RipplePool();
-            ripplePool[i].obj = Instantiate(_Ripple_Pre) as GameObject;
+            ripplePool[i].obj = Instantiate(_Ripple_Pre);
             ripplePool[i].obj.transform.SetParent(parent.transform);
             ripplePool[i].obj.transform.localPosition = Vector3.zero;
             ripplePool[i].spr = ripplePool[i].obj.GetComponentInChildren<SpriteRenderer>();
@@ -1728,7 +1728,7 @@ public class uiMaxMode : MonoBehaviour
         for (int i = 0; i < smokePool.Length; i++)
         {
             smokePool[i] = new SmokePool();
-            smokePool[i].obj = Instantiate(Smoke_Obj) as GameObject;
+            smokePool[i].obj = Instantiate(Smoke_Obj);
             smokePool[i].obj.transform.SetParent(SmokeBox_Obj.transform);
             smokePool[i].obj.transform.localScale = Vector3.zero;
             smokePool[i].spr = smokePool[i].obj.GetComponentInChildren<SpriteRenderer>();

@@ -110,11 +110,11 @@ public class uiSaveLoadDefUI : MonoBehaviour {
 			if (m_saveGame.isHeaderExist(i) == false){ continue; }
 
 			// Packs the timestamp into one sortable number, two decimal digits per field below the
-			// year: 2023-04-05 06:07:08 becomes 20230405060708. The year factor is cast to long
-			// because 2023 * 10000000000 overflows int.
+			// year: 2023-04-05 06:07:08 becomes 20230405060708. The year factor is a long literal,
+			// as 2023 * 10000000000 overflows int.
 			long total = 0;
 			// year
-			total += headerData[i].getSaveYear() * (long)(10000000000);
+			total += headerData[i].getSaveYear() * 10000000000;
 			// month
 			total += headerData[i].getSaveMonth() * 100000000;
 			// day

@@ -65,7 +65,7 @@ public class uiShowItem : MonoBehaviour {
             // Delays instantiation until at least the next frame.
             yield return new WaitForSeconds(0);
 
-            GameObject Obj = GameObject.Instantiate(prefab) as GameObject;
+            GameObject Obj = GameObject.Instantiate(prefab);
             // This name is what Create, AllEnd and Destroy search for.
             Obj.name = "ShowItem";
 

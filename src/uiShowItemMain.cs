@@ -398,7 +398,7 @@ public class uiShowItemMain : MonoBehaviour
         GameObject CloneB = null;
         if (base_Obj != null)
         {
-            CloneB = (GameObject)Instantiate(base_Obj);
+            CloneB = Instantiate(base_Obj);
             CloneB.name = "ItemBase";
             CloneB.transform.SetParent(m_ItemBox_Obj.transform);
 
@@ -434,7 +434,7 @@ public class uiShowItemMain : MonoBehaviour
         {
             yield return new WaitForSeconds(0f);
 
-            CloneB = (GameObject)Instantiate(base_Obj);
+            CloneB = Instantiate(base_Obj);
             CloneB.name = "ItemBase";
             CloneB.transform.SetParent(m_ItemBox_Obj.transform);
 
@@ -485,7 +485,7 @@ public class uiShowItemMain : MonoBehaviour
             yield return new WaitForSeconds(0f);
 
             //表示するパーツを作る
-            Clone = (GameObject)Instantiate(Item_Obj);
+            Clone = Instantiate(Item_Obj);
             Clone.name = "ItemWindow";
             Clone.transform.SetParent(Base.transform);
 

@@ -109,7 +109,7 @@ public class uiTalk : MonoBehaviour
         {
         	yield return new WaitForSeconds (0.0f);
 
-    		TalkObj = GameObject.Instantiate( prefab ) as GameObject;
+    		TalkObj = GameObject.Instantiate( prefab );
             TalkObj.name = "uiTalkWindow";
 
             TalkCs = TalkObj.GetComponent<uiTalk>();
@@ -493,7 +493,7 @@ public class uiTalk : MonoBehaviour
         	// Builds one item per frame.
         	yield return new WaitForSeconds (0.0f);
 
-            _obj = Object.Instantiate( TalkItem_Obj ) as GameObject;
+            _obj = Object.Instantiate( TalkItem_Obj );
             // The index suffix is read back by onSelectItemPointerIn.
             _obj.name = "TalkItem" + i;
             _obj.SetActive( true );
