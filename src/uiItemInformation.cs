@@ -107,19 +107,13 @@ public class uiItemInformation : MonoBehaviour {
     }
 
     void LoadName( int _item_num ) {
-        string cut = "---";
-
-        cut = dbSavedata.EnumHaveItemGetName(_item_num);
-        MainItemStruct.name = cut;
+        MainItemStruct.name = dbSavedata.EnumHaveItemGetName(_item_num);
 
         name_f = true;
     }
     
     void LoadMemo( int _item_num ) {
-        string cut = "---";
-
-        cut = dbSavedata.EnumHaveItemGetExplain(_item_num);
-        MainItemStruct.memo = cut;
+        MainItemStruct.memo = dbSavedata.EnumHaveItemGetExplain(_item_num);
 
         memo_f = true;
     }
@@ -143,8 +137,7 @@ public class uiItemInformation : MonoBehaviour {
 
         // The loaded asset must be a Texture2D; any other type throws InvalidCastException here.
         Texture2D tex2D_temp = (Texture2D)obj;
-        Sprite sprite_temp = Sprite.Create(tex2D_temp, new Rect(0, 0, tex2D_temp.width, tex2D_temp.height), new Vector2(0.5f, 0.5f), 1f);
-        MainItemStruct.icon = sprite_temp;
+        MainItemStruct.icon = Sprite.Create(tex2D_temp, new Rect(0, 0, tex2D_temp.width, tex2D_temp.height), new Vector2(0.5f, 0.5f), 1f);
         // Stored in texture pixels so GetItemInf can scale it to the UI box.
         MainItemStruct.icon_size = new Vector2(tex2D_temp.width, tex2D_temp.height);
         icon_f = true;

@@ -301,8 +301,6 @@ public class uiMaxMode : MonoBehaviour
 
     void End()
     {
-        GameObject a = gameObject;
-
         // CharaWindowのスプライトデータの削除
         DestroyImmediate(gameObject.FindDeep("CharaWindow").GetComponent<Image>().sprite, true);
 
@@ -948,8 +946,7 @@ public class uiMaxMode : MonoBehaviour
         int index = (int)objects[0];
 
         Texture2D tex = (Texture2D)obj;
-        Sprite temp = Sprite.Create(tex, new Rect(0.0f, 0.0f, tex.width, tex.height), new Vector2(0.5f, 0.5f), 100.0f);
-        MainText_Spr[index] = temp;
+        MainText_Spr[index] = Sprite.Create(tex, new Rect(0.0f, 0.0f, tex.width, tex.height), new Vector2(0.5f, 0.5f), 100.0f);
 
         callback_run = false;
     }
@@ -963,8 +960,7 @@ public class uiMaxMode : MonoBehaviour
         }
 
         Texture2D tex = (Texture2D)obj;
-        Sprite temp = Sprite.Create(tex, new Rect(0.0f, 0.0f, tex.width, tex.height), new Vector2(0.5f, 0.5f), 100.0f);
-        Silhouette_Spr = temp;
+        Silhouette_Spr = Sprite.Create(tex, new Rect(0.0f, 0.0f, tex.width, tex.height), new Vector2(0.5f, 0.5f), 100.0f);
 
         callback_run = false;
     }

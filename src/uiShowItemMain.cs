@@ -77,13 +77,12 @@ public class uiShowItemMain : MonoBehaviour
         //最初から中身を作成
         updateFunc = new UPDATE_FUNC(SelectItem);
 
-        GameObject tmp, tmp2;
+        GameObject tmp;
         
         Text no_item_attention_txt;
 
         tmp = transform.parent.transform.FindDeep("AttentionText");
-        tmp2 = tmp.transform.FindDeep("NoItems");
-        no_item_attention_txt = tmp2.GetComponent<Text>();
+        no_item_attention_txt = tmp.transform.FindDeep("NoItems").GetComponent<Text>();
 
         // With nothing owned, the notice text, arrows, page counter and close button are shown at
         // once. Only cancel is accepted in that state.

@@ -746,9 +746,7 @@ public class wlMain : MonoBehaviour
 
 	private GameObject createContent()
     {
-        var ret = Instantiate(ContentPrefab_obj);
-
-        return ret;
+        return Instantiate(ContentPrefab_obj);
 
     }
 
@@ -1361,11 +1359,7 @@ public class wlMain : MonoBehaviour
 	}
 	private int ChangetoIDE(int id)
 	{
-	  int tmp = 0;
-
-	  tmp = dbArea.SearchAreaID_ByWldLocatorID(id);
-
-	  return tmp;
+	  return dbArea.SearchAreaID_ByWldLocatorID(id);
 	}
 
 
