@@ -146,7 +146,7 @@ public class Install : MonoBehaviour
                         Directory.CreateDirectory(local_path_ + "/Movie");
                     local_path_ += "/";
                     //-
-                    type_max_ = new int[3];
+                    type_max_ = new int[(int)Type.END];
                     type_max_[(int)Type.DATA] = ListData.Binary.Length;
                     type_max_[(int)Type.SOUND] = ListData.Binary.Length + ListSound.List.Length;
                     type_max_[(int)Type.MOVIE] = ListData.Binary.Length + ListSound.List.Length + ListMovie.List.Length;

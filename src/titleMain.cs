@@ -111,7 +111,7 @@ public class titleMain : MonoBehaviour {
         M_Cmd_num = 4;
         TitleCmd_Obj.transform.SetPositionY(-240);
         if (dbSavedata.isGalleryOpen()){
-            M_Cmd_num = 5;
+            M_Cmd_num = CMD_MAX;
             TitleCmd_Obj.transform.SetPositionY(-210);
         }
         
@@ -653,8 +653,8 @@ public class titleMain : MonoBehaviour {
         {
             yield return null;
         }
-        // A result of 0 quits the application; any other result returns to the prompt.
-        if (yesno.GetResult() == 0)
+        // YES quits the application; any other result returns to the prompt.
+        if (yesno.GetResult() == YesNoResult.YES)
         {
             Application.Quit();
         }

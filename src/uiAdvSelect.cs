@@ -519,7 +519,7 @@ public class uiAdvSelect : MonoBehaviour
 				cursor_hierarchynum++;
 			}
 			//スクロールできたら
-			else if (scroll_amount != item_max - 4)
+			else if (scroll_amount != item_max - view_item_max)
 			{
 				//スクロール
 				scroll_amount++;

@@ -183,7 +183,7 @@ public class uiMovie : MonoBehaviour
 	}
 
 	public static void
-	Create(string moviePath, int audioTrack = -1, CreateFlag flag = 0)
+	Create(string moviePath, int audioTrack = -1, CreateFlag flag = CreateFlag.Non)
 	{
 		// A second create is only logged; any existing object is destroyed and replaced.
 		if (m_isRun == true) {

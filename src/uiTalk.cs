@@ -639,7 +639,7 @@ public class uiTalk : MonoBehaviour
             }
             else
             {
-                if( scroll_amount != item_max - 4 ) ++scroll_amount;
+                if( scroll_amount != item_max - view_item_max ) ++scroll_amount;
             }
         }
         else if( pointerInMode )
@@ -702,7 +702,7 @@ public class uiTalk : MonoBehaviour
         for( int i = 0; i < item_max; i++ )
         {
             // Items in the four-row window are fully opaque and the rest are half faded.
-            if( scroll_amount <= i && scroll_amount + 4 > i )       Item_Img_L[i].DOFade( 1, 0.2f );
+            if( scroll_amount <= i && scroll_amount + view_item_max > i )       Item_Img_L[i].DOFade( 1, 0.2f );
             else                                                    Item_Img_L[i].DOFade( 0.5f, 0.2f );
         }
     }
@@ -717,7 +717,7 @@ public class uiTalk : MonoBehaviour
         for( int i = 0; i < Item_Img_L.Count; ++i )
         {
             // Only items in the visible window receive pointer events.
-            if( i < scroll_amount || scroll_amount + 4 <= i )
+            if( i < scroll_amount || scroll_amount + view_item_max <= i )
             {
                 Item_Img_L[i].raycastTarget = false;
             }
@@ -738,7 +738,7 @@ public class uiTalk : MonoBehaviour
     void ArrowDraw()
     {
         // Arrows stay hidden when every item fits in four rows.
-        if( item_max <= 4 )
+        if( item_max <= view_item_max )
         {
             ArrowU_CG.alpha = 0;
             ArrowD_CG.alpha = 0;
@@ -748,7 +748,7 @@ public class uiTalk : MonoBehaviour
             if( scroll_amount != 0 )     ArrowU_CG.DOFade( 1, 0.3f );
             else                        ArrowU_CG.DOFade( 0, 0.3f );
 
-            if( scroll_amount != item_max-4 ) ArrowD_CG.DOFade( 1, 0.3f );
+            if( scroll_amount != item_max-view_item_max ) ArrowD_CG.DOFade( 1, 0.3f );
             else                            ArrowD_CG.DOFade( 0, 0.3f );
         }
     }
