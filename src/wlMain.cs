@@ -1650,10 +1650,10 @@ public class wlMain : MonoBehaviour
         int j = _max;
         while (i <= j)
         {
-            if (_typ == 0) while (i <= _max && AreaShouldReplace(dbArea.GetSortKey(ChangetoIDE(matue_list_idu[x])), dbArea.GetSortKey(ChangetoIDE(matue_list_idu[i])))) { i++; }
-            if (_typ != 0) while (i <= _max && AreaShouldReplace(dbArea.GetSortKey(ChangetoIDE(izumo_list_idu[x])), dbArea.GetSortKey(ChangetoIDE(izumo_list_idu[i])))) { i++; }
-            if (_typ == 0) while (j >= _min && AreaShouldReplace(dbArea.GetSortKey(ChangetoIDE(matue_list_idu[j])), dbArea.GetSortKey(ChangetoIDE(matue_list_idu[x])))) { j--; }
-            if (_typ != 0) while (j >= _min && AreaShouldReplace(dbArea.GetSortKey(ChangetoIDE(izumo_list_idu[j])), dbArea.GetSortKey(ChangetoIDE(izumo_list_idu[x])))) { j--; }
+            if (_typ == 0) while (i <= _max && AreaIsGreater(dbArea.GetSortKey(ChangetoIDE(matue_list_idu[x])), dbArea.GetSortKey(ChangetoIDE(matue_list_idu[i])))) { i++; }
+            if (_typ != 0) while (i <= _max && AreaIsGreater(dbArea.GetSortKey(ChangetoIDE(izumo_list_idu[x])), dbArea.GetSortKey(ChangetoIDE(izumo_list_idu[i])))) { i++; }
+            if (_typ == 0) while (j >= _min && AreaIsGreater(dbArea.GetSortKey(ChangetoIDE(matue_list_idu[j])), dbArea.GetSortKey(ChangetoIDE(matue_list_idu[x])))) { j--; }
+            if (_typ != 0) while (j >= _min && AreaIsGreater(dbArea.GetSortKey(ChangetoIDE(izumo_list_idu[j])), dbArea.GetSortKey(ChangetoIDE(izumo_list_idu[x])))) { j--; }
  
             if (i > j) break;
             if (_typ == 0) { int t = matue_list_idu[i]; matue_list_idu[i] = matue_list_idu[j]; matue_list_idu[j] = t; i++; j--; }
@@ -1663,7 +1663,7 @@ public class wlMain : MonoBehaviour
     }
 
 	// _str1 が _str2 より大きければ true、そうでなければ false
-    private bool AreaShouldReplace(string _str1, string _str2) 
+    private bool AreaIsGreater(string _str1, string _str2) 
     {
 		// Compares character by character and returns true only when _str1 sorts strictly after
 		// _str2. A longer string that shares a prefix counts as greater ("ab" vs "a" gives true),
