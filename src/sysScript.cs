@@ -7,7 +7,8 @@ using System.Collections.Generic;
 /// 1行はタブ区切りで、先頭がコマンド:
 ///   msg 話者 ボイス 本文 / flag 名前 値 / if 名前 値 コマンド... (フラグが値のときだけ実行) /
 ///   progress 進行度 / area エリアID / time 時間帯 / gallery / item アイテムID /
-///   select フラグ 選択肢... / talk キャラID / show / movie 名前 / gameover / maxmode フラグ モード
+///   select フラグ 選択肢... / talk キャラID / show / movie 名前 / gameover / maxmode フラグ モード /
+///   save / delete (セーブ画面, 閉じるまで待つ)
 /// </summary>
 public class sysScript
 {
